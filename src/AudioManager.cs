@@ -92,7 +92,7 @@ public class AudioManager : MonoSingleton<AudioManager>
     public void RevertLastBackgroundMusic()
     {
         Debug.Log("revert:" + lastBgm);
-        if (lastBgm == BGMType.NULL) return;
+        if (lastBgm == BGMType.None) return;
         SwitchBackgroundMusic(lastBgm, true);
     }
 

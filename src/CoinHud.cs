@@ -8,7 +8,6 @@
 using System.Collections;
 using UnityEngine;
 using TMPro;
-using cn.renvozo.onebitCook;
 using Sirenix.OdinInspector;
 using UnityEngine.UI;
 
@@ -109,7 +108,7 @@ public class CoinHud : UIHud
         yield return new WaitForSeconds(delay);
         Color aim = to >= 0 ? positiveColor : negativeColor;
         coinBase.color = aim;
-        MonoSingleton<AudioManager>.Instance.PlaySoundEffect(to >= from ? SFXType.Coin_Count_up : SFXType.Coin_Count_down);
+        MonoSingleton<AudioManager>.Instance.PlaySoundEffect(to >= from ? SFXType.Coin_earned : SFXType.Coin_lost);
         // Steps by 10 per frame and then snaps to the exact amount: from 100 to 135 it shows 110,
         // 120, 130, then 135.
         int len = Mathf.Abs(to - from) / 10;

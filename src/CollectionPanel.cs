@@ -10,7 +10,6 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using ClientUI;
 using UnityEngine;
 using UnityEngine.AddressableAssets;
 using UnityEngine.UI;

@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.IO;
 using UnityEngine;
 using UnityEngine.Networking;
 using CsvHelper;
@@ -27,7 +28,27 @@ public class DataDownloader
     public static IEnumerator DownloadGameData(LoadingOpration opration)
     {
         yield return null;
-     
+        List<CsvData> csvList = MakeDownloadList();
+        opration.AddTotal(csvList.Count);
+        foreach (CsvData csvData in csvList)
+        {
+            // PROFIX_CSV_URL points the download at another address, with {0} for the gid
+            string url = string.Format(Environment.GetEnvironmentVariable("PROFIX_CSV_URL") ?? onlineCsvPath, csvData.sheetId);
+            using (UnityWebRequest request = UnityWebRequest.Get(url))
+            {
+                yield return request.SendWebRequest();
+                if (request.result != UnityWebRequest.Result.Success)
+                {
+                    Debug.LogError("Download failed: " + csvData.tableName + " " + request.error);
+                }
+                else
+                {
+                    File.WriteAllText(string.Format(saveCsvPath, csvData.tableName), request.downloadHandler.text);
+                    Debug.Log("Downloaded " + csvData.tableName);
+                }
+            }
+            opration.AddFinished(1);
+        }
     }
 
 

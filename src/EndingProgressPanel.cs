@@ -5,8 +5,6 @@
  * only when no overlay is open. Every click is ignored while animating is set.
  */
 using System.Collections.Generic;
-using ClientUI;
-using cn.renvozo.onebitCook;
 using UnityEngine;
 using UnityEngine.AddressableAssets;
 using UnityEngine.UI;

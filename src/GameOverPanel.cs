@@ -7,11 +7,9 @@
  * caller's callback before closing.
  */
 using System;
-using cn.renvozo.onebitCook;
 using UnityEngine;
 using System.Collections;
 using UnityEngine.UI;
-using MIROVIA;
 using TMPro;
 
 public class GameOverPanel : UIPanel

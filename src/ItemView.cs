@@ -58,7 +58,7 @@ public class ItemView : BaseView<ItemView>
 
     public void PlayItemHitEffect(bool success)
     {
-        EffectManager.PlayEffect(success ? EffectType.Repair_Success_Effect : EffectType.Repair_Failed_Effect,
+        EffectManager.PlayEffect(success ? EffectType.Gesture_Mathced : EffectType.Gesture_Not_Matched,
             currentAsset.GetRandomPointOnItem());
     }
 

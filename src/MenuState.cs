@@ -50,7 +50,7 @@ public class MenuState : AState
         MonoSingleton<ItemView>.Instance.SetVisible(false);
         // 重設 time display
         MonoSingleton<CalenderView>.Instance.UpdateDisplay();
-        MonoSingleton<ClockView>.Instance.SetPercentage(0f);
+        MonoSingleton<ClockView>.Instance.SetPercentage(0f, 1);
 
         MonoSingleton<JournalBookView>.Instance.SetVisible(true);
         MonoSingleton<CollectionView>.Instance.SetVisible(true);

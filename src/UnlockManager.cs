@@ -172,7 +172,7 @@ public static class UnlockManager
         {
             RepairState state = (RepairState)int.Parse( toCheck[i].ToString());
 
-            if(state == RepairState.FAILED && actualPattern[i])
+            if(state == RepairState.DAMAGED && actualPattern[i])
             {
                 isEqual = false;
 

@@ -56,6 +56,12 @@ namespace UnityEngine
 
         public static void Later(Action action) { later.Add(action); }
 
+        /// <summary>The player taps an object: its behaviours get OnMouseDown.</summary>
+        public static void Tap(GameObject go)
+        {
+            foreach (Behaviour b in go.components.OfType<Behaviour>().Where(b => b.isActiveAndEnabled).ToList()) Call(b, "OnMouseDown");
+        }
+
         public static void Run(float seconds)
         {
             float end = Time.unscaledTime + seconds - FrameStep / 2f;
@@ -185,12 +191,13 @@ namespace UnityEngine
         {
             foreach (Component c in go.components.ToList())
             {
+                if (go.activeInHierarchy != nowActive) return;
                 if (nowActive) Activate(c);
                 else if (c is Behaviour b) SetEnabledState(b, false);
             }
             foreach (Transform child in go.transform.children.ToList())
             {
-                if (child.gameObject.activeSelf) ActiveChanged(child.gameObject, nowActive);
+                if (child.gameObject.activeSelf && go.activeInHierarchy == nowActive) ActiveChanged(child.gameObject, nowActive);
             }
         }
 

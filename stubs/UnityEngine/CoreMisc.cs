@@ -153,3 +153,12 @@ namespace UnityEngine
         public RequireComponent(Type type, Type type2) { m_Type0 = type; m_Type1 = type2; }
     }
 }
+
+namespace UnityEngine
+{
+    /// <summary>The IMGUI event being processed; none outside OnGUI.</summary>
+    public sealed class Event
+    {
+        public static Event current { get { return null; } }
+    }
+}
