@@ -208,6 +208,11 @@ public partial class Host
     #region Screen
     void PrintScreen()
     {
+        LoadingScreen loading = Find<LoadingScreen>();
+        if (loading.transform.Find("Container").gameObject.activeSelf)
+        {
+            output.WriteLine("loading " + loading.display.text + " " + (int)(loading.fillBar.fillAmount * 100) + "%");
+        }
         foreach (UIPanel panel in sceneRoot.GetComponentsInChildren<UIPanel>().Where(p => p.gameObject.activeInHierarchy))
         {
             output.WriteLine("panel " + panel.GetType().Name);

@@ -1,4 +1,4 @@
-// The start: builds the game's scene on the engine stand-in, lets it load, then plays the typed
+// The start: builds the game's scene on the engine stand-in, then plays the typed
 // commands read from standard input, one a line, until quit or the end of input.
 using System;
 
@@ -8,7 +8,6 @@ public static class Program
     {
         var host = new Host(Console.Out);
         host.Build();
-        host.Execute("wait 1");
         Console.WriteLine("Commands: screen, tap VIEW, click PANEL NAME, press PATH, draw X,Y X,Y ..., key KEY, wait SECONDS, quit");
         string line;
         while ((line = Console.ReadLine()) != null && host.Execute(line))

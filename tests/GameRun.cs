@@ -30,6 +30,14 @@ public sealed class GameRun : IDisposable
         return output;
     }
 
+    /// <summary>The last screen printed: what follows the screen before it.</summary>
+    public static string LastScreen(string output)
+    {
+        string[] blocks = output.Replace("\r", "").Split("\ntime ");
+        string last = blocks[blocks.Length - 2];
+        return blocks.Length > 2 ? last.Substring(last.IndexOf('\n') + 1) : last;
+    }
+
     /// <summary>What the last run logged (Debug.Log goes to standard error).</summary>
     public string Log { get; private set; }
 
