@@ -36,17 +36,17 @@ public partial class Host
         { typeof(CutscenePanel), new[] { "SKIP", "CLOSE" } },
     };
 
-    /// <summary>The parts of each prefab: "path:kinds", kinds T text, I image, B button, U UIObject,
-    /// C CanvasGroup, S sprite renderer; "." is the prefab's root.</summary>
+    /// <summary>The parts of each prefab: "path:kinds", kinds T text, I image, M image with its art,
+    /// B button, U UIObject, C CanvasGroup, S sprite renderer, N numbered; "." is the prefab's root.</summary>
     static readonly Dictionary<string, string> prefabParts = new Dictionary<string, string>
     {
         { "AchievementPanel.achivObjAsset", ".:U achvTitle:T achvDesc:T achvPerText:T achvIcon:I achvPerImg:I" },
         { "ActionBarView.monitorObj", ".:U colorIcon:I actionIcon:I special:G special/NONE:G special/FLIPX:G special/FLIPY:G special/FLIPXY:G" },
         { "BillPanel.billObj", ".:UC entryName:T entryValue:T" },
-        { "ChapterSelectPanel.chapterSelectObj", ".:U button:B chapterName:T progressBtn:B progressTxt:T progressTitle:T lockedOverlay:I lockedOverlay/lockOverlayText:T chapterImg:I chapterImgBg:I completeMark:I" },
+        { "ChapterSelectPanel.chapterSelectObj", ".:UN button:B chapterName:T progressBtn:B progressTxt:T progressTitle:T lockedOverlay:M lockedOverlay/lockOverlayText:T chapterImg:I chapterImgBg:I completeMark:M" },
         { "ChapterSelectPanel.chapterProgressObj", ".:U" },
-        { "CollectionPanel.itemObject", ".:BI img:I block:G" },
-        { "EndingProgressPanel.progressObj", ".:UB endingIcon:I" },
+        { "CollectionPanel.itemObject", "img:I block:M .:BIN" },
+        { "EndingProgressPanel.progressObj", ".:UBN endingIcon:I" },
         { "NewsPaperPanel.newsObj", ".:UI header:T content:T flavorBg:I flavorBg/flavor:T" },
         { "ShopPanel.itemObject", ".:U price:T img:I desc:T name:T buy:B equipe:B unequipe:B qty:T lockedBg:I lockedBg/locked:T" },
         { "ToolHUD.panelObj", ".:UB icon:I qty:T" },
@@ -71,11 +71,12 @@ public partial class Host
             }
             foreach (char kind in pair[1])
             {
-                Type type = kind switch { 'T' => typeof(TextMeshProUGUI), 'I' => typeof(Image), 'B' => typeof(Button), 'U' => typeof(UIObject), 'C' => typeof(CanvasGroup), 'S' => typeof(SpriteRenderer), _ => null };
+                Type type = kind switch { 'T' => typeof(TextMeshProUGUI), 'I' or 'M' => typeof(Image), 'B' => typeof(Button), 'U' => typeof(UIObject), 'C' => typeof(CanvasGroup), 'S' => typeof(SpriteRenderer), 'N' => typeof(Numbered), _ => null };
                 if (type != null && go.GetComponent(type) == null) go.AddComponent(type);
-                if (kind == 'B' && go.transform.Find("Text") == null) Label(go.GetComponent<Button>(), "");
+                if (kind == 'M') go.GetComponent<Image>().sprite = new Sprite(go.name);
             }
         }
+        foreach (Button button in root.GetComponentsInChildren<Button>(true)) Label(button, "");
         Engine.buildingScene = scene;
         return root;
     }
@@ -107,8 +108,10 @@ public partial class Host
         var collection = Find<CollectionPanel>();
         collection.filter = New("filter", collection.transform).AddComponent<TMP_Dropdown>();
         dropdowns[collection.filter] = () => collection.ProcessClick("SELECTED_FILTER");
-        collection.transform.Find("CLOSE_DESC").SetParent(New("descBg", collection.transform).transform, false);
-        collection.descBg = collection.transform.Find("descBg").gameObject;
+        collection.descBg = Overlay(collection, "descBg", "descItemImg", "descItemTitle", "descItemFixCount", "descItemDamageCount");
+        collection.transform.Find("CLOSE_DESC").SetParent(collection.descBg.transform, false);
+        var ending = Find<EndingProgressPanel>();
+        ending.descPanelObj = Overlay(ending, "descPanelObj", "descTitle", "descContent", "descImg");
         var audio = Find<AudioManager>();
         audio.sourceBgm = New("sourceBgm", audio.transform).AddComponent<AudioSource>();
         audio.sourceSfxs = Enumerable.Range(0, 4).Select(i => New("sourceSfx" + i, audio.transform).AddComponent<AudioSource>()).ToArray();
@@ -131,6 +134,20 @@ public partial class Host
         }
         var toolHud = Find<ToolHUD>();
         toolHud.placeHolder = Prefab("placeHolder", ".:I");
+    }
+
+    /// <summary>A hidden overlay of the panel that holds the parts in the named fields.</summary>
+    static GameObject Overlay(UIPanel panel, string name, params string[] fields)
+    {
+        GameObject overlay = New(name, panel.transform);
+        overlay.AddComponent<RectTransform>();
+        overlay.SetActive(false);
+        foreach (string field in fields)
+        {
+            FieldInfo f = panel.GetType().GetField(field);
+            f.SetValue(panel, New(field, overlay.transform).AddComponent(f.FieldType));
+        }
+        return overlay;
     }
 
     UIObject Part(Transform parent, string name)
@@ -225,5 +242,16 @@ public partial class Host
                 i++;
             }
         }
+    }
+}
+
+/// <summary>Names each instance of a listed prefab after its place among its siblings, so that
+/// every entry has its own path to press.</summary>
+public class Numbered : MonoBehaviour
+{
+    void Awake()
+    {
+        transform.name = gameObject.name = transform.name.Replace("(Clone)", "") + "_" + transform.GetSiblingIndex();
+        Debug.Log("NUMBERED " + transform.name);
     }
 }

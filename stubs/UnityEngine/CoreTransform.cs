@@ -117,10 +117,19 @@ namespace UnityEngine
             return GetComponentsInChildren<T>(includeInactive).FirstOrDefault();
         }
 
+        /// <summary>Inactive children are skipped unless asked for; the object asked is always searched.</summary>
         internal T[] GetComponentsInChildren<T>(bool includeInactive)
         {
-            return SelfAndDescendants().Where(t => includeInactive || t.gameObject.activeInHierarchy)
-                .SelectMany(t => t.gameObject.components).OfType<T>().ToArray();
+            return Searched(includeInactive).SelectMany(t => t.gameObject.components).OfType<T>().ToArray();
+        }
+
+        IEnumerable<Transform> Searched(bool includeInactive)
+        {
+            yield return this;
+            foreach (Transform c in children.Where(c => includeInactive || c.gameObject.activeSelf).ToList())
+            {
+                foreach (Transform d in c.Searched(includeInactive)) yield return d;
+            }
         }
 
         internal T GetComponentInParent<T>()
