@@ -32,9 +32,7 @@ public class DataDownloader
         opration.AddTotal(csvList.Count);
         foreach (CsvData csvData in csvList)
         {
-            // PROFIX_CSV_URL points the download at another address, with {0} for the gid
-            string url = string.Format(Environment.GetEnvironmentVariable("PROFIX_CSV_URL") ?? onlineCsvPath, csvData.sheetId);
-            using (UnityWebRequest request = UnityWebRequest.Get(url))
+            using (UnityWebRequest request = UnityWebRequest.Get(string.Format(onlineCsvPath, csvData.sheetId)))
             {
                 yield return request.SendWebRequest();
                 if (request.result != UnityWebRequest.Result.Success)

@@ -26,11 +26,10 @@ public class PartsTests
     public void DataDownloaderSavesEveryTableFromTheSetAddress()
     {
         Engine.Reset();
-        _ = Engine.AssetsPath;
-        int port;
+        _ = Engine.AssetsPath; // found before the working directory changes
         var probe = new TcpListener(IPAddress.Loopback, 0);
         probe.Start();
-        port = ((IPEndPoint)probe.LocalEndpoint).Port;
+        int port = ((IPEndPoint)probe.LocalEndpoint).Port;
         probe.Stop();
         using var server = new HttpListener();
         server.Prefixes.Add($"http://127.0.0.1:{port}/");
@@ -50,6 +49,7 @@ public class PartsTests
             }
         }) { IsBackground = true }.Start();
 
+        // saveCsvPath is relative to the project folder (Unity's working directory): use a temp one.
         string cwd = Directory.GetCurrentDirectory();
         string project = Path.Combine(Path.GetTempPath(), "profix-dl-" + Guid.NewGuid().ToString("N"));
         Directory.CreateDirectory(Path.Combine(project, "Assets", "Data"));
@@ -58,30 +58,30 @@ public class PartsTests
         var operation = new LoadingOpration();
         try
         {
-            Environment.SetEnvironmentVariable("PROFIX_CSV_URL", $"http://127.0.0.1:{port}/csv?gid={{0}}");
+            Environment.SetEnvironmentVariable("PROFIX_WEB", $"http://127.0.0.1:{port}");
             Directory.SetCurrentDirectory(project);
             Console.SetError(errors);
             CoroutineHandler.StartStaticCoroutine(DataDownloader.DownloadGameData(operation));
             var watch = Stopwatch.StartNew();
-            while (operation.percentage < 1f && watch.ElapsedMilliseconds < 20000)
+            while (!(operation.percentage >= 1f) && watch.ElapsedMilliseconds < 20000)
             {
                 Engine.Frame();
                 Thread.Sleep(1);
             }
+            string data = Path.Combine(project, "Assets", "Data");
+            Assert.Equal(1f, operation.percentage);
+            Assert.Equal("id,gid\n1,1957654851\n", File.ReadAllText(Path.Combine(data, "RefText.csv")));
+            Assert.Equal(17, Directory.GetFiles(data).Length);
+            Assert.False(File.Exists(Path.Combine(data, "RefItem.csv")));
+            Assert.Contains("RefItem", errors.ToString());
         }
         finally
         {
             Console.SetError(oldError);
             Directory.SetCurrentDirectory(cwd);
-            Environment.SetEnvironmentVariable("PROFIX_CSV_URL", null);
+            Environment.SetEnvironmentVariable("PROFIX_WEB", null);
+            Directory.Delete(project, true);
         }
-        string data = Path.Combine(project, "Assets", "Data");
-        Assert.Equal(1f, operation.percentage);
-        Assert.Equal("id,gid\n1,1957654851\n", File.ReadAllText(Path.Combine(data, "RefText.csv")));
-        Assert.Equal(17, Directory.GetFiles(data).Length);
-        Assert.False(File.Exists(Path.Combine(data, "RefItem.csv")));
-        Assert.Contains("RefItem", errors.ToString());
-        Directory.Delete(project, true);
     }
 
     [Fact]

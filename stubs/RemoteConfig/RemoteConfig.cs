@@ -1,7 +1,7 @@
 // Stand-in for the Unity Remote Config package (Unity.RemoteConfig): only the members the game
 // calls. FetchConfigs reads "key=value" lines from the local file named by the environment
 // variable PROFIX_REMOTE_CONFIG (a missing file or unset variable gives no keys) and raises
-// FetchCompleted on the next frame with a Remote, successful response.
+// FetchCompleted twice on the next frame with a Remote, successful response.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -58,7 +58,10 @@ namespace Unity.RemoteConfig
                 }
                 appConfig = config;
                 requestStatus = ConfigRequestStatus.Success;
-                FetchCompleted?.Invoke(new ConfigResponse { requestOrigin = ConfigOrigin.Remote, status = requestStatus });
+                // The service answers a fetch twice: the legacy Remote Settings call, then the fetched settings.
+                var response = new ConfigResponse { requestOrigin = ConfigOrigin.Remote, status = requestStatus };
+                FetchCompleted?.Invoke(response);
+                FetchCompleted?.Invoke(response);
             });
         }
     }
