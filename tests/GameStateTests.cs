@@ -1,0 +1,315 @@
+// GameState's jobs and the rules the level rests on, played from the game's start with typed
+// commands: a saved chapter 1 is continued, the door opened, and the first customer's item (the
+// story item, two difficulty-1 gestures) is worked on.
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Text;
+using UnityEngine;
+using Xunit;
+
+public class GameStateTests
+{
+    const string Tool = "press ToolHUD/content/ToolHUD.panelObj";
+    /// <summary>The Z of gesture 3-0, which no item of chapter 1's first levels asks for.</summary>
+    const string Wrong = "draw 0,100 100,100 0,0 100,0";
+
+    /// <summary>Continue the day's dialogue, open the door, hear the customer: the item is in work.</summary>
+    static readonly string[] ToItem = { "wait 2", "click StartPanel CONTINUE", "wait 1", "click DialoguePanel SKIP", "tap Door", "wait 4", "click DialoguePanel SKIP", "wait 2" };
+
+    /// <summary>A save of chapter 1 in progress (the intro already seen), with one of a tool equipped.</summary>
+    static GameRun Continue(int level = 1, int coins = 10, string tool = null, string repaired = "", string damaged = "")
+    {
+        var run = new GameRun();
+        Directory.CreateDirectory(run.saveFolder);
+        File.WriteAllText(Path.Combine(run.saveFolder, "PlayerPrefs.txt"), "FIRST_TIME=1");
+        string tools = tool == null ? "[], \"currentToolInventory\": []" : $"[\"{tool}\"], \"currentToolInventory\": [\"{tool}:1\"]";
+        File.WriteAllText(Path.Combine(run.saveFolder, "savedGame.txt"),
+            "{ \"completedEndingList\": [], \"completedChapterList\": [], \"completedAchievementList\": [], \"completedStoryList\": [], " +
+            $"\"achievementCounterList\": [], \"itemDamagedRecord\": [{damaged}], \"itemRepairedRecord\": [{repaired}], \"currentChapterRefId\": \"chapter1\", " +
+            $"\"currentCoin\": {coins}, \"currentLevel\": {level}, \"currentStoryRefId\": \"storyC1Main\", \"currentEquippedTools\": {tools}, " +
+            "\"currenGameRecord\": [], \"currentItemRecord\": [], \"currentToolUseCount\": [] }");
+        return run;
+    }
+
+    static string Play(GameRun run, params string[] commands)
+    {
+        return run.Play(ToItem.Concat(commands).ToArray());
+    }
+
+    /// <summary>The screens printed, in order from 0, each with its time line.</summary>
+    static List<string> Screens(string output)
+    {
+        var screens = new List<string>();
+        var screen = new StringBuilder();
+        foreach (string line in output.Replace("\r", "").Split('\n'))
+        {
+            screen.AppendLine(line);
+            if (line.StartsWith("time "))
+            {
+                screens.Add(screen.ToString());
+                screen.Clear();
+            }
+        }
+        return screens;
+    }
+
+    /// <summary>A draw command for each gesture the action bar shows, from its shape file.</summary>
+    static string[] Shown(string screen)
+    {
+        return screen.Split('\n').Where(l => l.Contains("actionIcon: <GestureSprite/"))
+            .Select(l => l.Substring(l.IndexOf('/') + 1).Replace(".png>", "").Trim())
+            .Select(id => "draw " + File.ReadAllText(Path.Combine(Engine.AssetsPath, "Gesture", id + ".txt")).Trim()).ToArray();
+    }
+
+    /// <summary>A game played a few commands at a time, so a test can draw what a screen shows.</summary>
+    sealed class Session : IDisposable
+    {
+        readonly Process process;
+
+        public Session(GameRun run)
+        {
+            var start = new ProcessStartInfo("dotnet", Path.Combine(AppContext.BaseDirectory, "Play.dll"))
+            {
+                RedirectStandardInput = true,
+                RedirectStandardOutput = true,
+                RedirectStandardError = true,
+            };
+            start.Environment["PROFIX_DATA"] = run.saveFolder;
+            process = Process.Start(start);
+            process.ErrorDataReceived += (sender, e) => { };
+            process.BeginErrorReadLine();
+        }
+
+        /// <summary>Runs the commands, then returns the screen printed after them.</summary>
+        public string Screen(params string[] commands)
+        {
+            foreach (string command in commands.Append("screen"))
+            {
+                process.StandardInput.WriteLine(command);
+            }
+            var text = new StringBuilder();
+            string line;
+            while ((line = process.StandardOutput.ReadLine()) != null && !line.StartsWith("time "))
+            {
+                text.AppendLine(line);
+            }
+            return text.ToString();
+        }
+
+        public void Dispose()
+        {
+            process.StandardInput.Close();
+            process.WaitForExit();
+            process.Dispose();
+        }
+    }
+
+    #region Jobs
+    [Fact]
+    public void DrawingTheShownGesturesRepairsTheItemPerfectlyForItsPrice()
+    {
+        using var run = Continue();
+        using var game = new Session(run);
+        string item = game.Screen(ToItem);
+        Assert.Contains("itemName: 信件", item);
+        Assert.Contains("shieldText: 2", item);
+        Assert.Contains("goalBase: 20", item);
+        string[] draws = Shown(item);
+        Assert.Equal(2, draws.Length);
+
+        string done = game.Screen(draws);
+        Assert.Contains("model: <ItemSprite/c1Letter_repaired.png>", done);
+        Assert.Contains("Gesture_success Gesture_success", done);
+        Assert.Contains("Object_perfect", done);
+        Assert.Contains("coinBase: 30", game.Screen("wait 2"));
+    }
+
+    [Fact]
+    public void DrawingOtherShapesUntilNoDurabilityIsLeftDamagesTheItemForItsPrice()
+    {
+        using var run = Continue();
+        var screens = Screens(Play(run, Wrong, "screen", Wrong, "screen", "wait 2", "screen"));
+        Assert.Contains("shieldText: 1", screens[0]);
+        Assert.Contains("Gesture_failed", screens[0]);
+        Assert.Contains("model: <ItemSprite/c1Letter_damaged.png>", screens[1]);
+        Assert.Contains("Object_break", screens[1]);
+        Assert.Contains("coinBase: -10", screens[2]);
+    }
+
+    [Fact]
+    public void TheHammerForcesARepairOrADamageAndWhenNoneIsLeftShowsItsPopup()
+    {
+        using var run = Continue(tool: "ToolHammer");
+        var screens = Screens(Play(run, Tool, "screen", "wait 2", "screen", Tool, "screen"));
+        Assert.Contains(" Hammer", screens[0]);
+        Assert.Contains("qty: 0", screens[0]);
+        bool repaired = screens[0].Contains("c1Letter_repaired");
+        Assert.True(repaired || screens[0].Contains("c1Letter_damaged"));
+        Assert.Contains(repaired ? "coinBase: 30" : "coinBase: -10", screens[1]);
+        Assert.Contains("panel GeneralPopupPanel", screens[2]);
+        Assert.Contains("这个工具用完了。", screens[2]);
+    }
+
+    [Fact]
+    public void TheDiceTurnsTheRemainingGesturesIntoOne()
+    {
+        using var run = Continue(tool: "ToolDice");
+        using var game = new Session(run);
+        game.Screen(ToItem);
+        string diced = game.Screen(Tool);
+        Assert.Contains("Lens_sound", diced);
+        string[] draws = Shown(diced);
+        Assert.Equal(2, draws.Length);
+        Assert.Equal(draws[0], draws[1]);
+        Assert.Contains("Object_perfect", game.Screen(draws));
+    }
+
+    [Fact]
+    public void TheTapeAddsDurabilityToTheItemInWork()
+    {
+        using var run = Continue(tool: "ToolTape");
+        var screens = Screens(Play(run, Wrong, "screen", Tool, "screen"));
+        Assert.Contains("shieldText: 1", screens[0]);
+        Assert.Contains("shieldText: 2", screens[1]);
+        Assert.Contains("Peel_tape", screens[1]);
+    }
+
+    [Fact]
+    public void TheClockShowsTheTimeItAdds()
+    {
+        using var run = Continue(tool: "ToolClock");
+        string screen = GameRun.LastScreen(Play(run, Tool, "screen"));
+        Assert.Contains("diffText: + 10秒", screen);
+        Assert.Contains("Alarm_clock", screen);
+        Assert.Contains("qty: 0", screen);
+    }
+
+    [Fact]
+    public void TheContractIsPassiveAndRaisesTheIncome()
+    {
+        using var run = Continue(tool: "ToolContract");
+        using var game = new Session(run);
+        string item = game.Screen(ToItem);
+        Assert.Contains("itemPrice: 20(<color=green>1.5</color>)(<color=red>1.2</color>)", item);
+        string pressed = game.Screen(Tool);
+        Assert.Contains("qty: -", pressed);
+        Assert.DoesNotContain("panel GeneralPopupPanel", pressed);
+        Assert.Contains("shieldText: 2", pressed);
+        game.Screen(Shown(item));
+        Assert.Contains("coinBase: 40", game.Screen("wait 2"));
+    }
+
+    [Fact]
+    public void TheClockRunningOutClosesTheShopAndOpensTheBill()
+    {
+        using var run = Continue();
+        var screens = Screens(Play(run, "wait 24", "screen", "wait 4", "screen"));
+        Assert.DoesNotContain("panel BillPanel", screens[0]);
+        Assert.Contains("panel BillPanel", screens[1]);
+        Assert.Contains("title: 第1/3天账单", screens[1]);
+        Assert.Contains("entryValue: -20", screens[1]);
+        Assert.Contains("Window_open", screens[1]);
+        Assert.DoesNotContain("actionIcon", screens[1]);
+    }
+
+    [Fact]
+    public void PauseStopsTheClockAndExitReturnsToTheMenu()
+    {
+        using var run = Continue();
+        var screens = Screens(Play(run, "press Pause", "wait 60", "screen", "click PausePanel RESUME", "wait 10", "screen",
+            "press Pause", "click PausePanel EXIT", "click GeneralPopupPanel YES", "wait 1", "screen"));
+        Assert.Contains("panel PausePanel", screens[0]);
+        Assert.Contains("(paused)", screens[0]);
+        Assert.Contains("actionIcon", screens[1]);
+        Assert.DoesNotContain("panel PausePanel", screens[1]);
+        Assert.DoesNotContain("panel BillPanel", screens[1]);
+        Assert.Contains("view JournalBookView", screens[2]);
+        Assert.Contains("music Profix_main_theme", screens[2]);
+        Assert.DoesNotContain("panel PausePanel", screens[2]);
+    }
+    #endregion
+
+    #region Rules
+    [Fact]
+    public void AMissCostsOneDurabilityAndTheRepairIsNotPerfect()
+    {
+        using var run = Continue();
+        using var game = new Session(run);
+        string[] draws = Shown(game.Screen(ToItem));
+        string missed = game.Screen(Wrong);
+        Assert.Contains("shieldText: 1", missed);
+        Assert.Contains("Gesture_failed", missed);
+        string done = game.Screen(draws[1]);
+        Assert.Contains("Object_fixed", done);
+        Assert.DoesNotContain("Object_perfect", done);
+        Assert.Contains("coinBase: 30", game.Screen("wait 2"));
+    }
+
+    [Fact]
+    public void WithTheHammerEquippedAMissIsSometimesAutoCorrected()
+    {
+        // The hammer's EXTRA gives each miss a 10% chance: about twelve misses a level, a few levels.
+        var commands = new List<string>(ToItem.Take(6));
+        for (int i = 0; i < 7; i++)
+        {
+            commands.AddRange(new[] { "click DialoguePanel SKIP", "click DialoguePanel SKIP", "wait 1", Wrong, Wrong, Wrong, "screen", "wait 3" });
+        }
+        bool corrected = false;
+        for (int tries = 0; tries < 10 && !corrected; tries++)
+        {
+            using var run = Continue(tool: "ToolHammer");
+            string output = run.Play(commands.ToArray());
+            Assert.Contains("Gesture_failed", output);
+            corrected = output.Contains("Gesture_success");
+        }
+        Assert.True(corrected);
+    }
+
+    [Fact]
+    public void AGoodRelationshipRaisesTheIncomeAndABadOneTheLossWithTheContract()
+    {
+        using (var run = Continue(repaired: "\"c1Letter:2\""))
+        using (var game = new Session(run))
+        {
+            Assert.Contains("relationshipText: 友好", game.Screen(ToItem.Take(6).ToArray()));
+            string item = game.Screen("click DialoguePanel SKIP", "wait 2");
+            Assert.Contains("itemPrice: 20(<color=green>1.5</color>)", item);
+            game.Screen(Shown(item));
+            Assert.Contains("coinBase: 40", game.Screen("wait 2"));
+        }
+        using (var run = Continue(tool: "ToolContract", damaged: "\"c1Letter:2\""))
+        {
+            var screens = Screens(Play(run, "screen", Wrong, Wrong, "wait 2", "screen"));
+            Assert.Contains("itemPrice: 20(<color=green>1.5</color>)(<color=red>1.8</color>)", screens[0]);
+            Assert.Contains("coinBase: -26", screens[1]);
+        }
+    }
+
+    [Fact]
+    public void TheClocksTimeBuffAndRestoredTimeLengthenTheLevel()
+    {
+        // 30 s of level, 10 s while the clock is equipped, 10 s more when it is used.
+        using var run = Continue(tool: "ToolClock");
+        var screens = Screens(Play(run, "wait 34", "screen", Tool, "wait 9", "screen", "wait 4", "screen"));
+        Assert.DoesNotContain("panel BillPanel", screens[0]);
+        Assert.DoesNotContain("panel BillPanel", screens[1]);
+        Assert.Contains("panel BillPanel", screens[2]);
+    }
+
+    [Fact]
+    public void TheLevelsStoryItemComesFirst()
+    {
+        // Level 2 of the main story: the radio is one of three items, but always the first.
+        for (int i = 0; i < 3; i++)
+        {
+            using var run = Continue(level: 2);
+            string screen = GameRun.LastScreen(Play(run, "screen"));
+            Assert.Contains("itemName: 收音机", screen);
+            Assert.Contains("customerRenderer: <CustomerSprite/officer.png>", screen);
+        }
+    }
+    #endregion
+}
