@@ -57,7 +57,16 @@ public partial class Host
             Add(t.Name, t);
         }
         New("Container", Add("LoadingScreen", typeof(LoadingScreen)).transform);
-        New("Container", Find<ItemStatusHUD>().transform);
+        var status = Find<ItemStatusHUD>();
+        Transform container = New("Container", status.transform).transform;
+        foreach (FieldInfo field in typeof(ItemStatusHUD).GetFields().Where(f => typeof(Graphic).IsAssignableFrom(f.FieldType)))
+        {
+            field.SetValue(status, New(field.Name, container).AddComponent(field.FieldType));
+        }
+        var clock = Find<ClockView>();
+        clock.goldenOverlay = New("goldenOverlay", clock.transform);
+        clock.goldenOverlay.AddComponent<Image>().sprite = new Sprite("goldenOverlay");
+        clock.goldenOverlay.SetActive(false);
         Find<GameLauncher>(Add("GameLauncher", typeof(GameLauncher))).loadingScreen = Find<LoadingScreen>();
         foreach (ButtonType type in new[] { ButtonType.Shop, ButtonType.Pause })
         {
@@ -180,7 +189,13 @@ public partial class Host
 
     void Press(string path, int option)
     {
-        Transform t = sceneRoot.Find(path);
+        Transform t = sceneRoot;
+        foreach (string step in path.Split('/'))
+        {
+            // "name#k" is the k-th later sibling of that name, as PathOf prints it.
+            string[] part = step.Split('#');
+            t = t?.Cast<Transform>().Where(c => c.name == part[0]).Skip(part.Length > 1 ? int.Parse(part[1]) : 0).FirstOrDefault();
+        }
         if (option >= 0 && t != null && t.GetComponent<TMP_Dropdown>() is TMP_Dropdown dropdown && dropdowns.ContainsKey(dropdown))
         {
             dropdown.value = option;
@@ -238,6 +253,8 @@ public partial class Host
         {
             PrintTree(helper.transform, "");
         }
+        Color line = Find<GestureManager>().detector.lineColor;
+        if (line != Color.white) output.WriteLine("pad line colour " + (line == Color.yellow ? "yellow" : line == Color.cyan ? "cyan" : line.ToString()));
         AudioSource music = Find<AudioManager>().sourceBgm;
         output.WriteLine("music " + (music.isPlaying ? music.clip.name : "none") + ", sounds " + string.Join(" ", sounds));
         sounds.Clear();
@@ -263,9 +280,9 @@ public partial class Host
             {
                 output.WriteLine(indent + "[" + path + " N] " + string.Join(", ", dropdown.options.Select((o, i) => i + " " + o.text)) + " (picked " + dropdown.value + ")");
             }
-            if (node.GetComponent<Image>() is Image image && image.enabled && image.sprite != null)
+            if (node.GetComponent<Image>() is Image image && image.enabled && (image.sprite != null || image.fillAmount < 1f))
             {
-                output.WriteLine(indent + node.name + ": <" + image.sprite.name + ">" + (image.fillAmount < 1f ? " " + (int)(image.fillAmount * 100) + "%" : ""));
+                output.WriteLine(indent + node.name + ":" + (image.sprite != null ? " <" + image.sprite.name + ">" : "") + (image.fillAmount < 1f ? " " + (int)(image.fillAmount * 100) + "%" : ""));
             }
             if (node.GetComponent<SpriteRenderer>() is SpriteRenderer sprite && sprite.sprite != null)
             {
@@ -276,7 +293,9 @@ public partial class Host
 
     string PathOf(Transform t)
     {
-        return t.parent == sceneRoot || t.parent == null ? t.name : PathOf(t.parent) + "/" + t.name;
+        int before = t.parent == null ? 0 : t.parent.Cast<Transform>().TakeWhile(c => c != t).Count(c => c.name == t.name);
+        string name = before > 0 ? t.name + "#" + before : t.name;
+        return t.parent == sceneRoot || t.parent == null ? name : PathOf(t.parent) + "/" + name;
     }
     #endregion
 }
