@@ -45,12 +45,15 @@ public partial class Host
         { "BillPanel.billObj", ".:UC entryName:T entryValue:T" },
         { "ChapterSelectPanel.chapterSelectObj", ".:UN button:B chapterName:T progressBtn:B progressTxt:T progressTitle:T lockedOverlay:M lockedOverlay/lockOverlayText:T chapterImg:I chapterImgBg:I completeMark:M" },
         { "ChapterSelectPanel.chapterProgressObj", ".:U" },
-        { "CollectionPanel.itemObject", "img:I block:M .:BIN" },
+        { "CollectionPanel.itemObject", ".:BIN img:I block:M" },
         { "EndingProgressPanel.progressObj", ".:UBN endingIcon:I" },
         { "NewsPaperPanel.newsObj", ".:UI header:T content:T flavorBg:I flavorBg/flavor:T" },
         { "ShopPanel.itemObject", ".:U price:T img:I desc:T name:T buy:B equipe:B unequipe:B qty:T lockedBg:I lockedBg/locked:T" },
         { "ToolHUD.panelObj", ".:UB icon:I qty:T" },
     };
+
+    /// <summary>The prefabs whose instances EntryNames numbers.</summary>
+    public static readonly HashSet<string> numbered = new HashSet<string>();
 
     /// <summary>Makes a prefab (an asset, out of play) from its parts.</summary>
     static GameObject Prefab(string name, string parts)
@@ -71,9 +74,10 @@ public partial class Host
             }
             foreach (char kind in pair[1])
             {
-                Type type = kind switch { 'T' => typeof(TextMeshProUGUI), 'I' or 'M' => typeof(Image), 'B' => typeof(Button), 'U' => typeof(UIObject), 'C' => typeof(CanvasGroup), 'S' => typeof(SpriteRenderer), 'N' => typeof(Numbered), _ => null };
+                Type type = kind switch { 'T' => typeof(TextMeshProUGUI), 'I' or 'M' => typeof(Image), 'B' => typeof(Button), 'U' => typeof(UIObject), 'C' => typeof(CanvasGroup), 'S' => typeof(SpriteRenderer), _ => null };
                 if (type != null && go.GetComponent(type) == null) go.AddComponent(type);
                 if (kind == 'M') go.GetComponent<Image>().sprite = new Sprite(go.name);
+                if (kind == 'N') numbered.Add(name);
             }
         }
         foreach (Button button in root.GetComponentsInChildren<Button>(true)) Label(button, "");
@@ -83,6 +87,7 @@ public partial class Host
 
     void WirePanels()
     {
+        sceneRoot.gameObject.AddComponent<EntryNames>();
         foreach (var entry in panelButtons)
         {
             UIPanel panel = sceneRoot.GetComponentsInChildren<UIPanel>(true).First(p => p.GetType() == entry.Key);
@@ -96,12 +101,13 @@ public partial class Host
         reward.rewardObjects = new List<UIObject>();
         for (int i = 0; i < 3; i++)
         {
-            GameObject slot = Prefab("reward" + i, ".:U icon:I price:T chest:I");
+            GameObject slot = Prefab("reward" + i, ".:U icon:I price:T chest:M");
             slot.transform.SetParent(reward.transform, false);
             reward.rewardObjects.Add(slot.GetComponent<UIObject>());
             PanelButton(reward, "CHEST_" + i);
-            reward.transform.Find("CHEST_" + i).SetParent(slot.transform, false);
+            reward.transform.Find("CHEST_" + i).SetParent(slot.transform.Find("chest"), false);
         }
+        reward.coinSprite = new Sprite("Coin");
         var bill = Find<BillPanel>();
         bill.levelGoal = Part(bill.transform, "levelGoal");
         bill.coinRemain = Part(bill.transform, "coinRemain");
@@ -110,6 +116,9 @@ public partial class Host
         dropdowns[collection.filter] = () => collection.ProcessClick("SELECTED_FILTER");
         collection.descBg = Overlay(collection, "descBg", "descItemImg", "descItemTitle", "descItemFixCount", "descItemDamageCount");
         collection.transform.Find("CLOSE_DESC").SetParent(collection.descBg.transform, false);
+        var gameOver = Find<GameOverPanel>();
+        Overlay(gameOver, "winBanner", "winTitle");
+        Overlay(gameOver, "failBanner", "failTitle");
         var ending = Find<EndingProgressPanel>();
         ending.descPanelObj = Overlay(ending, "descPanelObj", "descTitle", "descContent", "descImg");
         var audio = Find<AudioManager>();
@@ -245,13 +254,16 @@ public partial class Host
     }
 }
 
-/// <summary>Names each instance of a listed prefab after its place among its siblings, so that
-/// every entry has its own path to press.</summary>
-public class Numbered : MonoBehaviour
+/// <summary>On the scene's root: names each entry of a panel's list (an instance of a prefab made
+/// with the N kind) after its place among its siblings, so that every entry has its own path.</summary>
+public class EntryNames : MonoBehaviour
 {
-    void Awake()
+    void LateUpdate()
     {
-        transform.name = gameObject.name = transform.name.Replace("(Clone)", "") + "_" + transform.GetSiblingIndex();
-        Debug.Log("NUMBERED " + transform.name);
+        foreach (Transform t in GetComponentsInChildren<Transform>())
+        {
+            string name = t.name.Replace("(Clone)", "");
+            if (Host.numbered.Contains(name)) t.name = t.gameObject.name = name + "_" + t.GetSiblingIndex();
+        }
     }
 }

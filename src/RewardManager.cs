@@ -78,8 +78,6 @@ public static class RewardManager
             if (reward.rewardType == RewardType.COIN)
             {
                 PlayerData.Instance.AddCurrentCoinAmount(reward.count);
-
-                UIManager.RefreshHud<CoinHud>(true);
             }
             else if (reward.rewardType == RewardType.TOOL)
             {
@@ -87,5 +85,7 @@ public static class RewardManager
                 PlayerData.Instance.AddEquipeTool(reward.checkStr);
             }
         }
+        // Once for all rewards: a count started per reward would end on a stale amount.
+        UIManager.RefreshHud<CoinHud>(true);
     }
 }

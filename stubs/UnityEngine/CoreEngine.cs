@@ -345,9 +345,10 @@ namespace UnityEngine
                 CopyFields(pair.Key, pair.Value, map, pair.Key.GetType().Assembly == typeof(Engine).Assembly);
             }
             clone.name = source.name + "(Clone)";
-            clone.sceneName = parent != null ? parent.gameObject.scene.name : scene;
+            // Parented while still an asset, so joining an active parent wakes it.
             if (parent != null) clone.transform.SetParent(parent, false);
-            else if (clone.activeInHierarchy) ActiveChanged(clone, true);
+            clone.sceneName = parent != null ? parent.gameObject.scene.name : scene;
+            if (parent == null && clone.activeInHierarchy) ActiveChanged(clone, true);
             return map[original];
         }
 
