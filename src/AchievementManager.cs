@@ -35,10 +35,9 @@ public static class AchievementManager
 
         foreach (var ach in achievementSetList[set])
         {
-            // The loop returns at the first achievement of the set that is already unlocked. The
-            // order of the set's list, taken from the achievement table, therefore decides which
-            // later entries are still checked.
-            if (PlayerData.Instance.IsAchievementUnlocked(ach.GetId())) return;
+            // An achievement already unlocked is skipped; every entry of the set still locked is
+            // checked, whatever the order of the achievement table.
+            if (PlayerData.Instance.IsAchievementUnlocked(ach.GetId())) continue;
 
             if (string.Equals(ach.checkString, checkString) && counter >= ach.reqCount)
             {

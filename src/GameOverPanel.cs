@@ -170,6 +170,8 @@ public class GameOverPanel : UIPanel
             timer+=Time.deltaTime;
             yield return null;
         }
+        // The loop stops short of its last step: the full figure is shown at the end.
+        repairPercentText.text = String.Format(toDisplay,Mathf.CeilToInt(repairPercentage*100));
         //update Rating
         ratingText.text = rateType.ToString();
         // In tutorial chapters, each tutorial for this level with a GAME_SUCCESS trigger plays in

@@ -307,11 +307,11 @@ public class ResultState : AState
             // Filter out completed story (i.e. side story)
             List<string> filteredStory = new List<string>();
             // A side story becomes playable when this level has a successful record whose
-            // itemRefId equals that story's id. For example, side stories A and B with a
-            // successful record for B select B, while no match keeps the main story.
+            // itemRefId equals that story's entry item. For example, side stories A and B with a
+            // successful record for B's entry item select B, while no match keeps the main story.
             foreach (string storyRef in currentChapter.sideStory)
             {
-                string storyId = MonoSingleton<GameData>.Instance.GetRefStoryById(storyRef).GetId();
+                string storyId = MonoSingleton<GameData>.Instance.GetRefStoryById(storyRef).entryItem;
                 foreach (ItemRecord unit in itemRecord)
                 {
                     if (unit.itemRefId == storyId && unit.success)

@@ -1,0 +1,242 @@
+// The end of a level (issue 7): its jobs played from the game's start on a saved chapter 1, and
+// the rules they rest on, in-process where the code is reachable.
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Text;
+using UnityEngine;
+using Xunit;
+
+public class ResultTests
+{
+    /// <summary>A save of chapter 1 at a level, the intro seen.</summary>
+    static GameRun Saved(int level, int coins, string story = "", string records = "")
+    {
+        var run = new GameRun();
+        Directory.CreateDirectory(run.saveFolder);
+        File.WriteAllText(Path.Combine(run.saveFolder, "PlayerPrefs.txt"), "FIRST_TIME=1");
+        File.WriteAllText(Path.Combine(run.saveFolder, "savedGame.txt"),
+            "{ completedEndingList: [], completedChapterList: [], completedAchievementList: [], completedStoryList: [], " +
+            "achievementCounterList: [], itemDamagedRecord: [], itemRepairedRecord: [], currentChapterRefId: 'chapter1', " +
+            $"currentCoin: {coins}, currentLevel: {level}, currentStoryRefId: '{story}', currentEquippedTools: [], " +
+            $"currentToolInventory: [], currenGameRecord: [], currentItemRecord: [{records}], currentToolUseCount: [] }}");
+        return run;
+    }
+
+    static string SavedText(GameRun run) => File.ReadAllText(Path.Combine(run.saveFolder, "savedGame.txt"));
+
+    static bool Matches(string pattern, string condition, StoryEndingCondition rule) =>
+        UnlockManager.CheckIfEndingMatched(pattern.Select(c => c == '1').ToList(), condition, rule);
+
+    /// <summary>The game played a few commands at a time.</summary>
+    sealed class Game : IDisposable
+    {
+        readonly Process process;
+        readonly StringBuilder log = new StringBuilder();
+
+        public Game(GameRun run)
+        {
+            var start = new ProcessStartInfo("dotnet", Path.Combine(AppContext.BaseDirectory, "Play.dll"))
+            { RedirectStandardInput = true, RedirectStandardOutput = true, RedirectStandardError = true };
+            start.Environment["PROFIX_DATA"] = run.saveFolder;
+            process = Process.Start(start);
+            process.ErrorDataReceived += (sender, e) => log.AppendLine(e.Data);
+            process.BeginErrorReadLine();
+        }
+
+        public string End()
+        {
+            process.StandardInput.Close();
+            process.WaitForExit();
+            return log.ToString();
+        }
+
+        public string Screen(params string[] commands)
+        {
+            foreach (string command in commands.Append("screen")) process.StandardInput.WriteLine(command);
+            var text = new StringBuilder();
+            string line;
+            while ((line = process.StandardOutput.ReadLine()) != null && !line.StartsWith("time ")) text.AppendLine(line);
+            return text.ToString().Replace("\r", "");
+        }
+
+        /// <summary>The door opened: the first item is in work.</summary>
+        public string Open() => Screen("wait 2", "click StartPanel CONTINUE", "wait 1", "click DialoguePanel FORCE_CLOSE",
+            "wait 1", "tap Door", "wait 2", "click DialoguePanel FORCE_CLOSE", "wait 3");
+
+        public string Draw(string screen) => Screen(screen.Split('\n').Where(l => l.Contains("actionIcon: <GestureSprite/"))
+            .Select(l => l.Substring(l.IndexOf('/') + 1).Replace(".png>", "").Trim())
+            .SelectMany(id => File.ReadAllLines(Path.Combine(Engine.AssetsPath, "Gesture", id + ".txt")).Select(s => "draw " + s)).ToArray());
+
+        /// <summary>Runs out the clock, closing each dialogue, until the bill.</summary>
+        public string UntilBill()
+        {
+            string screen = Screen("wait 1");
+            for (int i = 0; i < 40 && !screen.Contains("panel BillPanel"); i++)
+            {
+                screen = Screen(screen.Contains("panel DialoguePanel") ? "click DialoguePanel FORCE_CLOSE" : "wait 3");
+            }
+            return screen;
+        }
+
+        public void Dispose()
+        {
+            if (!process.HasExited) End();
+            process.Dispose();
+        }
+    }
+
+    [Fact]
+    public void PassBillsTheItemsAndGoesOnWithTheSideStory()
+    {
+        using var run = Saved(1, 10);
+        using (var game = new Game(run))
+        {
+            string item = game.Open();
+            game.Draw(item);
+            string bill = game.UntilBill();
+            Assert.Contains("title: 第1/3天账单", bill);
+            Assert.Contains("entryName: 今日目标\n  entryValue: -20", bill);
+            Assert.Contains("entryName: 剩余金币\n  entryValue: +10", bill);
+            Assert.Contains("entryName: 信件\n  entryValue: +20", bill);
+            Assert.Contains("display: 2/3", game.Screen("click BillPanel CLOSE", "wait 1"));
+            string log = game.End();
+            Assert.Contains("Enter Side Story:c1Letter", log);
+            Assert.Contains("Achievement Unlock: COMPLETE_LEVEL_ALL_PERFECT", log);
+            Assert.Contains("Swtiched to:LoadoutState", log.Substring(log.IndexOf("passed")));
+        }
+        string saved = SavedText(run);
+        Assert.Contains("\"currentLevel\": 2", saved);
+        Assert.Contains("\"currentCoin\": 10", saved);
+        Assert.Contains("\"currentStoryRefId\": \"c1Letter\"", saved);
+    }
+
+    [Fact]
+    public void FinishPlaysTheMatchedEndingScoresAndUnlocksChapter2()
+    {
+        // The radio, the main story's first item, damaged on day 2: the NOT_EQUAL ending.
+        using var run = Saved(3, 100, "storyC1Main", "'2@[{itemRefId:\\'c1Radio\\',price:20}]'");
+        using var game = new Game(run);
+        game.Open();
+        Assert.Contains("title: 第3/3天账单", game.UntilBill());
+        Assert.Contains("干得好", game.Screen("click BillPanel CLOSE", "wait 1"));
+        Assert.Contains("panel CutscenePanel", game.Screen("click DialoguePanel FORCE_CLOSE", "wait 1"));
+        string banner = game.Screen("click CutscenePanel CLOSE", "wait 2");
+        Assert.Contains("[GameOverPanel/continueBtn] CONTINUE (disabled)", banner);
+        Assert.Contains("Victory", banner);
+        string score = game.Screen("click GameOverPanel SKIP", "wait 8");
+        Assert.Contains("ratingText: B", score);
+        Assert.Contains("progressionText: 100%", score);
+        Assert.Contains("repairPercentText: 0%", score);
+        Assert.Contains("totalLostText: 20", score);
+        Assert.Contains("[GameOverPanel/continueBtn] CONTINUE\n", score);
+        string menu = game.Screen("click GameOverPanel CONTINUE", "wait 3");
+        Assert.Contains("desc: 解锁结局：悬案", menu);
+        Assert.Contains("view JournalBookView", menu);
+        string journal = game.Screen("click ObjectUnlockPanel CLOSE", "wait 1", "tap JournalBook", "wait 1");
+        string chapter2 = journal.Substring(journal.IndexOf("第二章"), journal.IndexOf("第三章") - journal.IndexOf("第二章"));
+        Assert.DoesNotContain("lockedOverlay", chapter2);
+        string log = game.End();
+        Assert.Contains("Achievement Unlock: UNLOCK_CHAPTER with chapter2", log);
+        Assert.Contains("Achievement Unlock: COMPLETE_CHAPTER with chapter1", log);
+        Assert.Contains("Achievement Unlock: COMPLETE_STORY with storyC1Main", log);
+    }
+
+    [Fact]
+    public void FailPlaysTheFailEndingThenTheMenu()
+    {
+        using var run = Saved(1, 10);
+        using var game = new Game(run);
+        game.Open();
+        Assert.Contains("entryName: 剩余金币\n  entryValue: -10", game.UntilBill());
+        Assert.Contains("付不起账单", game.Screen("click BillPanel CLOSE", "wait 1"));
+        game.Screen("click DialoguePanel FORCE_CLOSE", "wait 1");
+        string banner = game.Screen("click CutscenePanel CLOSE", "wait 2");
+        Assert.Contains("Gameover_1", banner);
+        Assert.DoesNotContain("Victory", banner);
+        Assert.Contains("ratingText: D", game.Screen("click GameOverPanel SKIP", "wait 8"));
+        string menu = game.Screen("click GameOverPanel CONTINUE", "wait 3");
+        Assert.Contains("desc: 解锁结局：破产", menu);
+        Assert.Contains("view JournalBookView", menu);
+        Assert.Contains("Achievement Unlock: FAIL_ANY_CHAPTER", game.End());
+    }
+
+    [Fact]
+    public void AchievementsShowInTurnAndReachARank()
+    {
+        using var run = Saved(1, 10);
+        using var game = new Game(run);
+        string item = game.Open();
+        // A first, perfect repair: two achievements at once, shown in turn.
+        Assert.Contains("achvTitle: 第一次修理", game.Draw(item) + game.Screen("wait 1"));
+        Assert.Contains("achvTitle: 完美", game.Screen("wait 3.5"));
+        game.UntilBill();
+        game.Screen("click BillPanel CLOSE", "wait 1", "click DialoguePanel FORCE_CLOSE", "wait 1");
+        // 5 + 5 + 10 (perfect day) reach rank 2 at 20, whose own 10 adds to it.
+        string panel = game.Screen("tap AchievementWall", "wait 1");
+        Assert.Contains("rankingTitle: 修理工", panel);
+        Assert.Contains("rankingPoint: 10 / 40", panel);
+        Assert.Contains("Achievement Unlock: REACH_RANK with 2", game.End());
+    }
+    [Fact]
+    public void EndingsMatchEqualNotEqualAndBoth()
+    {
+        // Repaired 1, damaged 0; in a condition 2 is BOTH.
+        Assert.True(Matches("10", "10", StoryEndingCondition.EQUAL));
+        Assert.False(Matches("10", "11", StoryEndingCondition.EQUAL));
+        Assert.False(Matches("10", "10", StoryEndingCondition.NOT_EQUAL));
+        Assert.True(Matches("10", "11", StoryEndingCondition.NOT_EQUAL));
+        Assert.True(Matches("10", "12", StoryEndingCondition.EQUAL));
+        Assert.True(Matches("11", "12", StoryEndingCondition.EQUAL));
+        Assert.True(Matches("00", "22", StoryEndingCondition.EQUAL));
+        Assert.True(Matches("01", "12", StoryEndingCondition.NOT_EQUAL));
+    }
+
+    [Fact]
+    public void RatesHaveTheirBounds()
+    {
+        Assert.Equal(RateType.S, UnlockManager.CalculateRateType(1f, 1f));
+        Assert.Equal(RateType.A, UnlockManager.CalculateRateType(1f, 0.5f));
+        Assert.Equal(RateType.B, UnlockManager.CalculateRateType(1f, 0.49f));
+        Assert.Equal(RateType.C, UnlockManager.CalculateRateType(0.5f, 0.49f));
+        Assert.Equal(RateType.C, UnlockManager.CalculateRateType(0.25f, 0.25f));
+        Assert.Equal(RateType.D, UnlockManager.CalculateRateType(0.25f, 0.24f));
+    }
+
+    [Fact]
+    public void ZeroBalancePassesAndNoEntryItemGivesTheMainStory()
+    {
+        using var run = Saved(1, 20);
+        using (var game = new Game(run))
+        {
+            game.Open();
+            Assert.Contains("entryName: 剩余金币\n  entryValue: 0", game.UntilBill());
+            game.Screen("click BillPanel CLOSE", "wait 1");
+            string log = game.End();
+            Assert.Contains("passed", log);
+            Assert.Contains("Enter Main Story Line", log);
+        }
+        Assert.Contains("\"currentLevel\": 2", SavedText(run));
+        Assert.Contains("\"currentStoryRefId\": \"storyC1Main\"", SavedText(run));
+    }
+
+    [Fact]
+    public void TwoAchievementsOfOneSetUnlockInTurn()
+    {
+        Engine.Reset();
+        var data = new GameObject("GameData").AddComponent<GameData>();
+        CoroutineHandler.StartStaticCoroutine(data.LoadDataCo(new LoadingOpration()));
+        Engine.Run(3f);
+        var player = new GameObject("PlayerData").AddComponent<PlayerData>();
+        new GameObject("AudioManager").AddComponent<AudioManager>();
+        AchievementManager.Init();
+        AchievementManager.TryUnlockAchievement(RefAchievement.Set.TOTAL_ITEM_REPAIRED_COUNT, 1);
+        Assert.True(player.IsAchievementUnlocked("achRepair1"));
+        AchievementManager.TryUnlockAchievement(RefAchievement.Set.TOTAL_ITEM_REPAIRED_COUNT, 1);
+        Assert.False(player.IsAchievementUnlocked("achRepair3"));
+        AchievementManager.TryUnlockAchievement(RefAchievement.Set.TOTAL_ITEM_REPAIRED_COUNT, 1);
+        Assert.True(player.IsAchievementUnlocked("achRepair3"));
+        Assert.Equal(15, player.GetPlayerRankPoint());
+    }
+}
