@@ -37,23 +37,20 @@ public partial class Host
     };
 
     /// <summary>The parts of each prefab: "path:kinds", kinds T text, I image, M image with its art,
-    /// B button, U UIObject, C CanvasGroup, S sprite renderer, N numbered; "." is the prefab's root.</summary>
+    /// B button, U UIObject, C CanvasGroup, S sprite renderer; "." is the prefab's root.</summary>
     static readonly Dictionary<string, string> prefabParts = new Dictionary<string, string>
     {
         { "AchievementPanel.achivObjAsset", ".:U achvTitle:T achvDesc:T achvPerText:T achvIcon:I achvPerImg:I" },
         { "ActionBarView.monitorObj", ".:U colorIcon:I actionIcon:I special:G special/NONE:G special/FLIPX:G special/FLIPY:G special/FLIPXY:G" },
         { "BillPanel.billObj", ".:UC entryName:T entryValue:T" },
-        { "ChapterSelectPanel.chapterSelectObj", ".:UN button:B chapterName:T progressBtn:B progressTxt:T progressTitle:T lockedOverlay:M lockedOverlay/lockOverlayText:T chapterImg:I chapterImgBg:I completeMark:M" },
+        { "ChapterSelectPanel.chapterSelectObj", ".:U button:B chapterName:T progressBtn:B progressTxt:T progressTitle:T lockedOverlay:M lockedOverlay/lockOverlayText:T chapterImg:I chapterImgBg:I completeMark:M" },
         { "ChapterSelectPanel.chapterProgressObj", ".:U" },
-        { "CollectionPanel.itemObject", ".:BIN img:I block:M" },
-        { "EndingProgressPanel.progressObj", ".:UBN endingIcon:I" },
+        { "CollectionPanel.itemObject", ".:BI img:I block:M" },
+        { "EndingProgressPanel.progressObj", ".:UB endingIcon:I" },
         { "NewsPaperPanel.newsObj", ".:UI header:T content:T flavorBg:I flavorBg/flavor:T" },
         { "ShopPanel.itemObject", ".:U price:T img:I desc:T name:T buy:B equipe:B unequipe:B qty:T lockedBg:I lockedBg/locked:T" },
         { "ToolHUD.panelObj", ".:UB icon:I qty:T" },
     };
-
-    /// <summary>The prefabs whose instances EntryNames numbers.</summary>
-    public static readonly HashSet<string> numbered = new HashSet<string>();
 
     /// <summary>Makes a prefab (an asset, out of play) from its parts.</summary>
     static GameObject Prefab(string name, string parts)
@@ -77,7 +74,6 @@ public partial class Host
                 Type type = kind switch { 'T' => typeof(TextMeshProUGUI), 'I' or 'M' => typeof(Image), 'B' => typeof(Button), 'U' => typeof(UIObject), 'C' => typeof(CanvasGroup), 'S' => typeof(SpriteRenderer), _ => null };
                 if (type != null && go.GetComponent(type) == null) go.AddComponent(type);
                 if (kind == 'M') go.GetComponent<Image>().sprite = new Sprite(go.name);
-                if (kind == 'N') numbered.Add(name);
             }
         }
         foreach (Button button in root.GetComponentsInChildren<Button>(true)) Label(button, "");
@@ -87,7 +83,6 @@ public partial class Host
 
     void WirePanels()
     {
-        sceneRoot.gameObject.AddComponent<EntryNames>();
         foreach (var entry in panelButtons)
         {
             UIPanel panel = sceneRoot.GetComponentsInChildren<UIPanel>(true).First(p => p.GetType() == entry.Key);
@@ -141,6 +136,9 @@ public partial class Host
                 }
             }
         }
+        var pause = Find<PausePanel>();
+        pause.volumeOn = new Sprite("volumeOn");
+        pause.volumeOff = new Sprite("volumeOff");
         var toolHud = Find<ToolHUD>();
         toolHud.placeHolder = Prefab("placeHolder", ".:I");
     }
@@ -250,20 +248,6 @@ public partial class Host
                 New(name, root.transform).transform.localPosition = new Vector3(i % 3 - 1, 1 - i / 3, 0);
                 i++;
             }
-        }
-    }
-}
-
-/// <summary>On the scene's root: names each entry of a panel's list (an instance of a prefab made
-/// with the N kind) after its place among its siblings, so that every entry has its own path.</summary>
-public class EntryNames : MonoBehaviour
-{
-    void LateUpdate()
-    {
-        foreach (Transform t in GetComponentsInChildren<Transform>())
-        {
-            string name = t.name.Replace("(Clone)", "");
-            if (Host.numbered.Contains(name)) t.name = t.gameObject.name = name + "_" + t.GetSiblingIndex();
         }
     }
 }

@@ -100,16 +100,17 @@ public class LoadoutState : AState
 
         foreach (RefTutorial tutorial in TutorialManager.GetTutorialListByLevel(MonoSingleton<PlayerData>.Instance.GetCurrentLevelIndex()))
         {
+            if (tutorial.triggerCondition != RefTutorial.TriggerCondition.LOAD_OUT_READY)
+            {
+                continue;
+            }
+            yield return TutorialManager.PlayTutorialCo(tutorial);
             // Stops once the door has left this state.
             if (MonoSingleton<GameManager>.Instance.topState != this)
             {
                 yield break;
             }
-            if (tutorial.triggerCondition == RefTutorial.TriggerCondition.LOAD_OUT_READY)
-            {
-                yield return TutorialManager.PlayTutorialCo(tutorial);
-                DoTutorialComplete(tutorial);
-            }
+            DoTutorialComplete(tutorial);
         }
     }
 

@@ -7,9 +7,9 @@ using Xunit;
 
 public class MenuTests
 {
-    const string Chapter = "press ChapterSelectPanel/chapterSelectRoot/ChapterSelectPanel.chapterSelectObj_";
-    const string Ending = "EndingProgressPanel/content/EndingProgressPanel.progressObj_";
-    const string Cell = "[CollectionPanel/content/CollectionPanel.itemObject_";
+    const string Chapter = "press ChapterSelectPanel/chapterSelectRoot/ChapterSelectPanel.chapterSelectObj#";
+    const string Ending = "EndingProgressPanel/content/EndingProgressPanel.progressObj";
+    const string Cell = "[CollectionPanel/content/CollectionPanel.itemObject";
     static readonly string[] Menu = { "wait 2", "click StartPanel NEW", "wait 1" };
     static readonly string[] C1Endings = { "endingC1MainGood", "endingC1MainBad", "endingC1SideGood", "endingC1SideBad", "endingC1Fail" };
 
@@ -71,7 +71,7 @@ public class MenuTests
     {
         using var run = Saved(new[] { "endingC1SideGood" });
         string[] s = Screens(Play(run, Chapter + "1/progressBtn", "wait 1", "screen",
-            "press " + Ending + "2", "screen",
+            "press " + Ending + "#2", "screen",
             "click EndingProgressPanel CLOSE", "screen", "click EndingProgressPanel CLOSE", "screen"));
         Assert.Equal(5, Count(s[0], Ending));
         Assert.Equal(1, Count(s[0], "endingIcon: <CutsceneSprite/endC1SideGood.png>"));
@@ -139,7 +139,7 @@ public class MenuTests
     {
         using var run = Saved(repaired: new[] { "c1Teapot:3", "tutKey:1" }, damaged: new[] { "c1Teapot:1" });
         string[] s = Screens(run.Play(Menu.Concat(new[] { "tap Collection", "wait 1", "screen", "press CollectionPanel/filter 2", "screen",
-            "press CollectionPanel/content/CollectionPanel.itemObject_4", "screen", "click CollectionPanel CLOSE_DESC", "press CollectionPanel/filter 0", "screen" }).ToArray()));
+            "press CollectionPanel/content/CollectionPanel.itemObject#4", "screen", "click CollectionPanel CLOSE_DESC", "press CollectionPanel/filter 0", "screen" }).ToArray()));
         Assert.Equal(15, Count(s[0], Cell));
         Assert.Equal(13, Count(s[0], "(disabled)\n  block: <block>"));
         Assert.Contains("img: <ItemSprite/tutKey_repaired.png>", s[0]);
