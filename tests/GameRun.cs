@@ -3,6 +3,7 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using Newtonsoft.Json.Linq;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -10,6 +11,25 @@ using Xunit;
 public sealed class GameRun : IDisposable
 {
     public readonly string saveFolder = Path.Combine(Path.GetTempPath(), "profix-test-" + Guid.NewGuid().ToString("N"));
+
+    /// <summary>The first-launch intro was seen on an earlier start.</summary>
+    public GameRun NoIntro()
+    {
+        File.WriteAllText(Path.Combine(Directory.CreateDirectory(saveFolder).FullName, "PlayerPrefs.txt"), "FIRST_TIME=1");
+        return this;
+    }
+
+    /// <summary>A save as the game writes one, every list empty but for the given fields (JSON,
+    /// e.g. "currentChapterRefId: 'chapter1'"); the intro seen.</summary>
+    public GameRun Save(string fields)
+    {
+        JObject save = JObject.Parse("{completedEndingList: [], completedChapterList: [], completedAchievementList: [], completedStoryList: [], " +
+            "achievementCounterList: [], itemDamagedRecord: [], itemRepairedRecord: [], currentEquippedTools: [], currentToolInventory: [], " +
+            "currenGameRecord: [], currentItemRecord: [], currentToolUseCount: []}");
+        save.Merge(JObject.Parse("{" + fields + "}"));
+        File.WriteAllText(Path.Combine(NoIntro().saveFolder, "savedGame.txt"), save.ToString());
+        return this;
+    }
 
     public string Play(params string[] commands)
     {

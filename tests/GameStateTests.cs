@@ -22,15 +22,9 @@ public class GameStateTests
     /// <summary>A save of chapter 1 in progress (the intro already seen), with one of a tool equipped.</summary>
     static GameRun Continue(int level = 1, int coins = 10, string tool = null, string repaired = "", string damaged = "")
     {
-        var run = new GameRun();
-        Directory.CreateDirectory(run.saveFolder);
-        File.WriteAllText(Path.Combine(run.saveFolder, "PlayerPrefs.txt"), "FIRST_TIME=1");
-        string tools = tool == null ? "[], \"currentToolInventory\": []" : $"[\"{tool}\"], \"currentToolInventory\": [\"{tool}:1\"]";
-        File.WriteAllText(Path.Combine(run.saveFolder, "savedGame.txt"),
-            "{ \"completedEndingList\": [], \"completedChapterList\": [], \"completedAchievementList\": [], \"completedStoryList\": [], " +
-            $"\"achievementCounterList\": [], \"itemDamagedRecord\": [{damaged}], \"itemRepairedRecord\": [{repaired}], \"currentChapterRefId\": \"chapter1\", " +
-            $"\"currentCoin\": {coins}, \"currentLevel\": {level}, \"currentStoryRefId\": \"storyC1Main\", \"currentEquippedTools\": {tools}, " +
-            "\"currenGameRecord\": [], \"currentItemRecord\": [], \"currentToolUseCount\": [] }");
+        string tools = tool == null ? "" : $", currentEquippedTools: ['{tool}'], currentToolInventory: ['{tool}:1']";
+        var run = new GameRun().Save($"itemDamagedRecord: [{damaged}], itemRepairedRecord: [{repaired}], currentChapterRefId: 'chapter1', " +
+            $"currentCoin: {coins}, currentLevel: {level}, currentStoryRefId: 'storyC1Main'" + tools);
         return run;
     }
 

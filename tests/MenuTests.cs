@@ -16,12 +16,9 @@ public class MenuTests
     /// <summary>A save with these completed endings and chapters and item records ("id:count").</summary>
     static GameRun Saved(string[] endings = null, string[] chapters = null, string[] repaired = null, string[] damaged = null)
     {
-        var run = new GameRun();
-        File.WriteAllText(Path.Combine(Directory.CreateDirectory(run.saveFolder).FullName, "PlayerPrefs.txt"), "FIRST_TIME=1");
         static string List(string[] ids) => ("['" + string.Join("','", ids ?? new string[0]) + "']").Replace("['']", "[]");
-        File.WriteAllText(Path.Combine(run.saveFolder, "savedGame.txt"), "{completedEndingList:" + List(endings) + ",completedChapterList:" + List(chapters) +
-            ",completedAchievementList:[],completedStoryList:[],achievementCounterList:[],itemDamagedRecord:" + List(damaged) + ",itemRepairedRecord:" + List(repaired) +
-            ",currentEquippedTools:[],currentToolInventory:[],currenGameRecord:[],currentItemRecord:[],currentToolUseCount:[]}");
+        var run = new GameRun().Save("completedEndingList:" + List(endings) + ",completedChapterList:" + List(chapters) +
+            ",itemDamagedRecord:" + List(damaged) + ",itemRepairedRecord:" + List(repaired));
         return run;
     }
 

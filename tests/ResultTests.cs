@@ -13,14 +13,7 @@ public class ResultTests
     /// <summary>A save of chapter 1 at a level, the intro seen.</summary>
     static GameRun Saved(int level, int coins, string story = "", string records = "")
     {
-        var run = new GameRun();
-        Directory.CreateDirectory(run.saveFolder);
-        File.WriteAllText(Path.Combine(run.saveFolder, "PlayerPrefs.txt"), "FIRST_TIME=1");
-        File.WriteAllText(Path.Combine(run.saveFolder, "savedGame.txt"),
-            "{ completedEndingList: [], completedChapterList: [], completedAchievementList: [], completedStoryList: [], " +
-            "achievementCounterList: [], itemDamagedRecord: [], itemRepairedRecord: [], currentChapterRefId: 'chapter1', " +
-            $"currentCoin: {coins}, currentLevel: {level}, currentStoryRefId: '{story}', currentEquippedTools: [], " +
-            $"currentToolInventory: [], currenGameRecord: [], currentItemRecord: [{records}], currentToolUseCount: [] }}");
+        var run = new GameRun().Save($"currentChapterRefId: 'chapter1', currentCoin: {coins}, currentLevel: {level}, currentStoryRefId: '{story}', currentItemRecord: [{records}]");
         return run;
     }
 

@@ -9,18 +9,7 @@ public class StartTests
     /// <summary>A save whose current chapter is chapter1, as one left by a started chapter.</summary>
     static void SaveWithChapter(GameRun run)
     {
-        NoIntro(run);
-        File.WriteAllText(Path.Combine(run.saveFolder, "savedGame.txt"),
-            "{ \"completedEndingList\": [], \"completedChapterList\": [], \"completedAchievementList\": [], \"completedStoryList\": [], " +
-            "\"achievementCounterList\": [], \"itemDamagedRecord\": [], \"itemRepairedRecord\": [], \"currentChapterRefId\": \"chapter1\", " +
-            "\"currentCoin\": 10, \"currentLevel\": 1, \"currentEquippedTools\": [\"ToolTape\"], \"currentToolInventory\": [\"ToolTape:1\"], " +
-            "\"currenGameRecord\": [], \"currentItemRecord\": [], \"currentToolUseCount\": [] }");
-    }
-
-    /// <summary>The intro was seen on an earlier start.</summary>
-    static void NoIntro(GameRun run)
-    {
-        File.WriteAllText(Path.Combine(Directory.CreateDirectory(run.saveFolder).FullName, "PlayerPrefs.txt"), "FIRST_TIME=1");
+        run.Save("currentChapterRefId: 'chapter1', currentCoin: 10, currentLevel: 1, currentEquippedTools: ['ToolTape'], currentToolInventory: ['ToolTape:1']");
     }
 
     [Fact]
@@ -54,7 +43,7 @@ public class StartTests
     public void NewWithoutASaveGoesStraightToTheMenu()
     {
         using var run = new GameRun();
-        NoIntro(run);
+        run.NoIntro();
         string screen = run.Play(Ready, "click StartPanel NEW", "wait 1", "screen");
         Assert.DoesNotContain("panel StartPanel", screen);
         Assert.DoesNotContain("panel GeneralPopupPanel", screen);
@@ -95,7 +84,7 @@ public class StartTests
     public void AboutShowsTheCreditsWithOnlyOk()
     {
         using var run = new GameRun();
-        NoIntro(run);
+        run.NoIntro();
         string screen = run.Play(Ready, "click StartPanel OPEN_ABT", "screen");
         string popup = screen.Substring(screen.LastIndexOf("panel GeneralPopupPanel"));
         Assert.Contains("我们的团队", popup);
