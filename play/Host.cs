@@ -176,6 +176,7 @@ public partial class Host
             return;
         }
         EventSystem.current.pointerOverUI = false;
+        if (Masked(null)) return;
         Engine.Tap(view.gameObject);
     }
 
@@ -209,6 +210,7 @@ public partial class Host
 
     void PressButton(Button button)
     {
+        if (Masked(button)) return;
         if (!button.interactable) output.WriteLine("button " + button.name + " is disabled");
         else button.onClick.Invoke();
     }
@@ -216,7 +218,19 @@ public partial class Host
     void Draw(IEnumerable<string> points)
     {
         var stroke = points.Select(p => p.Split(',')).Select(p => new Vector2(float.Parse(p[0]), float.Parse(p[1]))).ToList();
-        Find<GestureManager>().detector.AddStroke(stroke);
+        if (Masked(null)) return;
+        // While the tutorial's gesture helper is up, its own pad takes the stroke.
+        DrawDetector tutorialPad = Find<TutorialGestureHelper>().detector;
+        (tutorialPad.isActiveAndEnabled ? tutorialPad : Find<GestureManager>().detector).AddStroke(stroke);
+    }
+
+    /// <summary>While a tutorial click or dialogue helper is up, its overlay takes every tap, press and stroke but its own button's.</summary>
+    bool Masked(Button button)
+    {
+        if (button != null && button.GetComponentInParent<TutorialHelper>() != null) return false;
+        if (!sceneRoot.GetComponentsInChildren<TutorialHelper>().Any(h => !(h is TutorialGestureHelper) && h.transform.Find("container").gameObject.activeSelf)) return false;
+        output.WriteLine("the tutorial's overlay is up");
+        return true;
     }
     #endregion
 
@@ -249,8 +263,10 @@ public partial class Host
         {
             PrintTree(button.transform, "");
         }
+        if (SceneManager.GetSceneByName("Tutorial").name != null) output.WriteLine("scene Tutorial");
         foreach (TutorialHelper helper in sceneRoot.GetComponentsInChildren<TutorialHelper>())
         {
+            PrintHelper(helper);
             PrintTree(helper.transform, "");
         }
         Color line = Find<GestureManager>().detector.lineColor;
@@ -259,6 +275,23 @@ public partial class Host
         output.WriteLine("music " + (music.isPlaying ? music.clip.name : "none") + ", sounds " + string.Join(" ", sounds));
         sounds.Clear();
         output.WriteLine("time " + Time.time.ToString("F1") + (Time.timeScale == 0f ? " (paused)" : ""));
+    }
+
+    /// <summary>While a tutorial helper is up: "tutorial click|dialogue up|down|gesture ID", then "mask on MARKER" or "no mask".</summary>
+    void PrintHelper(TutorialHelper helper)
+    {
+        if (!helper.transform.Find("container").gameObject.activeSelf) return;
+        string line = "tutorial " + helper.GetType().Name.Replace("Tutorial", "").Replace("Helper", "").ToLower();
+        if (helper is TutorialDialogueHelper dialogue) line += dialogue.panel.position == dialogue.upPosition.position ? " up" : " down";
+        if (helper is TutorialGestureHelper) line += " " + typeof(TutorialGestureHelper).GetField("gestureRefId", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(helper);
+        else
+        {
+            GameObject mask = (GameObject)helper.GetType().GetField("buttonMaskObj").GetValue(helper);
+            Transform marker = GameObject.FindGameObjectWithTag("Tutorial")?.transform.Cast<Transform>()
+                .FirstOrDefault(m => Vector3.Distance(Find<Camera>().WorldToScreenPoint(m.position), mask.transform.position) < 1f);
+            line += !mask.activeSelf ? ", no mask" : ", mask on " + (marker != null ? marker.name : mask.transform.position.ToString());
+        }
+        output.WriteLine(line);
     }
 
     /// <summary>Prints the visible texts, sprites and buttons under t, one a line.</summary>

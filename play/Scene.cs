@@ -127,7 +127,9 @@ public partial class Host
             foreach (FieldInfo field in helper.GetType().GetFields())
             {
                 if (field.Name.StartsWith("container")) field.SetValue(helper, container);
-                else if (field.Name == "panel") field.SetValue(helper, container.transform);
+                // The dialogue box moves up or down inside the container; the mask stays on its marker.
+                else if (field.Name == "panel") field.SetValue(helper, New("panel", container.transform).transform);
+                else if (field.FieldType == typeof(Transform)) field.SetValue(helper, New(field.Name, helper.transform).transform);
                 else if (field.FieldType == typeof(GameObject) || typeof(Graphic).IsAssignableFrom(field.FieldType) || field.FieldType == typeof(Button))
                 {
                     Component part = New(field.Name, container.transform).AddComponent(field.FieldType == typeof(GameObject) ? typeof(RectTransform) : field.FieldType);
@@ -136,6 +138,9 @@ public partial class Host
                 }
             }
         }
+        var dialogue = Find<TutorialDialogueHelper>();
+        dialogue.upPosition.localPosition = Vector3.up * 3f;
+        dialogue.downPosition.localPosition = Vector3.up * -3f;
         var pause = Find<PausePanel>();
         pause.volumeOn = new Sprite("volumeOn");
         pause.volumeOff = new Sprite("volumeOff");
@@ -230,8 +235,10 @@ public partial class Host
         var tutorial = Find<TutorialGestureHelper>();
         manager.detector = New("detector", manager.transform).AddComponent<DrawDetector>();
         manager.recognizer = New("recognizer", manager.transform).AddComponent<Recognizer>();
-        tutorial.detector = manager.detector;
+        // The tutorial's own pad, up with its container, knows every gesture.
+        tutorial.detector = New("detector", tutorial.container.transform).AddComponent<DrawDetector>();
         tutorial.recognizer = New("recognizer", tutorial.transform).AddComponent<Recognizer>();
+        tutorial.recognizer.patterns.AddRange(Directory.GetFiles(Path.Combine(Engine.AssetsPath, "Gesture")).Select(f => GesturePattern.FromText(Path.GetFileNameWithoutExtension(f), File.ReadAllText(f))));
         tutorial.recognizer.gameObject.SetActive(false);
     }
 

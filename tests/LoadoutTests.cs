@@ -19,7 +19,7 @@ public class LoadoutTests
 
     static readonly string[] Close = { "click DialoguePanel SKIP", "click DialoguePanel SKIP", "wait 1" };
 
-    /// <summary>The tutorial chapter to its second level's door step, after its shop steps.</summary>
+    /// <summary>The tutorial chapter to its second level's room, free after its shop steps.</summary>
     static string[] TutorialLevel2() => Chapter(0).Concat(Close).Append("screen").Concat(Enumerable.Repeat(new[] { "press TutorialDialogueHelper/container/button",
         "press TutorialClickHelper/container/button", "click DialoguePanel SKIP", "click CutscenePanel CLOSE", "draw 0,50 100,50", "wait 1" }, 15).SelectMany(b => b)).ToArray();
 
@@ -141,7 +141,7 @@ public class LoadoutTests
             .Concat(new[] { Item(0, "buy"), Item(2, "buy"), Item(3, "buy"), Item(0, "equipe"), Item(2, "equipe"), Item(3, "equipe"), "screen" }).ToArray());
         // the tutorial's steps opened the shop in level 2, bought the tape and equipped it
         Assert.Contains("[Shop] Shop (disabled)", s[0]);
-        Assert.Contains("panelText: 开门营业吧。", s[1]);
+        Assert.DoesNotContain("panelText: ", s[1]);
         Assert.Contains("[Shop] Shop\n", s[1]);
         Assert.Contains("icon: <ToolSprite/ToolTape.png>", s[1]);
         Assert.Contains("coinBase: 20", s[1]);
