@@ -188,7 +188,7 @@ public partial class Host
     {
         foreach (EffectType type in Enum.GetValues(typeof(EffectType)))
         {
-            Type effect = type.ToString().StartsWith("Score") ? typeof(ScoreEffect) : type == EffectType.Tool_Effect ? typeof(ToolEffect) : typeof(SimpleParticleEffect);
+            Type effect = type.ToString().StartsWith("Score") ? typeof(ScoreEffect) : type == EffectType.Tool_Effect ? typeof(ToolEffect) : type == EffectType.Item_Broken ? typeof(CoinLostEffect) : typeof(SimpleParticleEffect);
             GameObject prefab = Prefab(type.ToString(), ".:");
             prefab.AddComponent(effect);
             Addressables.Register(type.ToString(), prefab, "Effect");
