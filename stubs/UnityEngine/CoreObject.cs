@@ -16,8 +16,6 @@ namespace UnityEngine
 
         public string name { get; set; }
 
-        public int GetInstanceID() { return id; }
-
         public override string ToString() { return name; }
 
         public static implicit operator bool(Object o) { return !IsNull(o); }
@@ -42,26 +40,12 @@ namespace UnityEngine
 
         public static T Instantiate<T>(T original, Transform parent, bool instantiateInWorldSpace) where T : Object { return (T)Engine.Clone(original, parent); }
 
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent = null) where T : Object
-        {
-            T copy = (T)Engine.Clone(original, parent);
-            Transform t = copy is GameObject g ? g.transform : (copy as Component)?.transform;
-            if (t != null)
-            {
-                t.position = position;
-                t.rotation = rotation;
-            }
-            return copy;
-        }
-
         public static void Destroy(Object obj, float t = 0f)
         {
             if (obj is null) return;
             if (t > 0f) Engine.DelayDestroy(obj, t);
             else Engine.pendingDestroy.Add(obj);
         }
-
-        public static void DestroyImmediate(Object obj) { Engine.DestroyNow(obj); }
 
         public static void DontDestroyOnLoad(Object obj) { }
 
@@ -95,7 +79,6 @@ namespace UnityEngine
         public Transform transform { get; }
         public GameObject gameObject { get { return this; } }
         public string tag { get; set; } = "Untagged";
-        public int layer { get; set; }
         public bool activeSelf { get { return active; } }
         public bool activeInHierarchy { get { return active && !destroyed && (transform.parent == null ? sceneName != Engine.AssetScene : transform.parent.gameObject.activeInHierarchy); } }
         public SceneManagement.Scene scene { get { return new SceneManagement.Scene(transform.root.gameObject.sceneName); } }
@@ -135,11 +118,9 @@ namespace UnityEngine
         public Component GetComponent(Type type) { return components.FirstOrDefault(c => type.IsInstanceOfType(c) && !c.destroyed); }
         public T GetComponent<T>() { return components.OfType<T>().FirstOrDefault(c => !(c as Object).destroyed); }
         public T[] GetComponents<T>() { return components.OfType<T>().ToArray(); }
-        public bool TryGetComponent<T>(out T component) { component = GetComponent<T>(); return component != null; }
         public T GetComponentInChildren<T>(bool includeInactive = false) { return transform.GetComponentInChildren<T>(includeInactive); }
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) { return transform.GetComponentsInChildren<T>(includeInactive); }
         public T GetComponentInParent<T>() { return transform.GetComponentInParent<T>(); }
-        public bool CompareTag(string t) { return tag == t; }
 
         public void SetActive(bool value)
         {
@@ -166,11 +147,9 @@ namespace UnityEngine
         public Component GetComponent(Type type) { return owner.GetComponent(type); }
         public T GetComponent<T>() { return owner.GetComponent<T>(); }
         public T[] GetComponents<T>() { return owner.GetComponents<T>(); }
-        public bool TryGetComponent<T>(out T component) { return owner.TryGetComponent(out component); }
         public T GetComponentInChildren<T>(bool includeInactive = false) { return owner.GetComponentInChildren<T>(includeInactive); }
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) { return owner.GetComponentsInChildren<T>(includeInactive); }
         public T GetComponentInParent<T>() { return owner.GetComponentInParent<T>(); }
-        public bool CompareTag(string t) { return owner.tag == t; }
     }
 
     public class Behaviour : Component
@@ -196,11 +175,6 @@ namespace UnityEngine
     {
         public Coroutine StartCoroutine(IEnumerator routine) { return Engine.StartCoroutine(this, routine); }
 
-        public Coroutine StartCoroutine(string methodName)
-        {
-            return StartCoroutine((IEnumerator)Engine.FindMethod(GetType(), methodName).Invoke(this, null));
-        }
-
         public void StopCoroutine(Coroutine routine) { if (routine != null) routine.done = true; }
 
         public void StopCoroutine(IEnumerator routine) { Engine.coroutines.Where(c => c.routine == routine).ToList().ForEach(c => c.done = true); }
@@ -208,11 +182,5 @@ namespace UnityEngine
         public void StopAllCoroutines() { Engine.StopCoroutines(this); }
 
         public void Invoke(string methodName, float time) { Engine.invokes.Add(new Engine.PendingInvoke { owner = this, method = methodName, due = Time.time + time }); }
-
-        public void CancelInvoke() { Engine.invokes.RemoveAll(i => i.owner == this); }
-
-        public void CancelInvoke(string methodName) { Engine.invokes.RemoveAll(i => i.owner == this && i.method == methodName); }
-
-        public bool IsInvoking(string methodName) { return Engine.invokes.Any(i => i.owner == this && i.method == methodName); }
     }
 }

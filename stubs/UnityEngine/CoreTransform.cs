@@ -35,24 +35,6 @@ namespace UnityEngine
             set { localPosition = parentTransform == null ? value : Vector3.Scale(value - parentTransform.position, Inverse(parentTransform.lossyScale)); }
         }
 
-        public Vector3 eulerAngles
-        {
-            get { return parentTransform == null ? localEulerAngles : parentTransform.eulerAngles + localEulerAngles; }
-            set { localEulerAngles = parentTransform == null ? value : value - parentTransform.eulerAngles; }
-        }
-
-        public Quaternion rotation
-        {
-            get { return Quaternion.Euler(eulerAngles); }
-            set { eulerAngles = value.eulerAngles; }
-        }
-
-        public Quaternion localRotation
-        {
-            get { return Quaternion.Euler(localEulerAngles); }
-            set { localEulerAngles = value.eulerAngles; }
-        }
-
         static Vector3 Inverse(Vector3 s) { return new Vector3(s.x == 0 ? 0 : 1 / s.x, s.y == 0 ? 0 : 1 / s.y, s.z == 0 ? 0 : 1 / s.z); }
 
         public void SetParent(Transform p) { SetParent(p, true); }
@@ -86,22 +68,7 @@ namespace UnityEngine
 
         public IEnumerator GetEnumerator() { return children.ToList().GetEnumerator(); }
 
-        public int GetSiblingIndex() { return parentTransform == null ? 0 : parentTransform.children.IndexOf(this); }
-
-        public void SetSiblingIndex(int index)
-        {
-            if (parentTransform == null) return;
-            parentTransform.children.Remove(this);
-            parentTransform.children.Insert(Mathf.Clamp(index, 0, parentTransform.children.Count), this);
-        }
-
-        public void SetAsFirstSibling() { SetSiblingIndex(0); }
-
-        public void SetAsLastSibling() { SetSiblingIndex(int.MaxValue); }
-
         public void Rotate(Vector3 axis, float angle) { localEulerAngles += axis.normalized * angle; }
-
-        public void Rotate(Vector3 eulers) { localEulerAngles += eulers; }
 
         internal IEnumerable<Transform> SelfAndDescendants()
         {
@@ -147,8 +114,6 @@ namespace UnityEngine
     {
         public Vector2 sizeDelta { get; set; } = new Vector2(100, 100);
         public Vector2 pivot { get; set; } = new Vector2(0.5f, 0.5f);
-        public Vector2 anchorMin { get; set; } = new Vector2(0.5f, 0.5f);
-        public Vector2 anchorMax { get; set; } = new Vector2(0.5f, 0.5f);
 
         public Vector2 anchoredPosition
         {
