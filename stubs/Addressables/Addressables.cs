@@ -12,19 +12,11 @@ using UnityEngine.ResourceManagement.AsyncOperations;
 
 namespace UnityEngine.ResourceManagement.AsyncOperations
 {
-    public enum AsyncOperationStatus
-    {
-        None,
-        Succeeded,
-        Failed
-    }
-
     /// <summary>The state shared by every copy of one handle.</summary>
     internal class Operation<T>
     {
         public bool done;
         public T result;
-        public AsyncOperationStatus status;
         public Action<AsyncOperationHandle<T>> completed;
     }
 
@@ -35,9 +27,7 @@ namespace UnityEngine.ResourceManagement.AsyncOperations
 
         internal AsyncOperationHandle(Operation<TObject> op) { this.op = op; }
 
-        public bool IsDone { get { return op.done; } }
         public TObject Result { get { return op.result; } }
-        public AsyncOperationStatus Status { get { return op.status; } }
 
         /// <summary>A handler added after completion still runs, on the next frame, as in Unity.</summary>
         public event Action<AsyncOperationHandle<TObject>> Completed
@@ -55,10 +45,9 @@ namespace UnityEngine.ResourceManagement.AsyncOperations
             remove { op.completed -= value; }
         }
 
-        internal void Complete(TObject result, bool succeeded)
+        internal void Complete(TObject result)
         {
             op.result = result;
-            op.status = succeeded ? AsyncOperationStatus.Succeeded : AsyncOperationStatus.Failed;
             op.done = true;
             var self = this;
             if (op.completed == null) return;
@@ -178,7 +167,7 @@ namespace UnityEngine.AddressableAssets
                     threw = false;
                 });
                 if (!ok && !threw) Debug.LogError("Addressables: no " + typeof(T).Name + " found for key '" + k + "'");
-                handle.Complete(ok ? result : default, ok);
+                handle.Complete(ok ? result : default);
             });
             return handle;
         }

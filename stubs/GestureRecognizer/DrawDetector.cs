@@ -17,8 +17,6 @@ namespace GestureRecognizer
 
         public void RemoveListener(Action<RecognitionResult> listener) { listeners.Remove(listener); }
 
-        public void RemoveAllListeners() { listeners.Clear(); }
-
         public void Invoke(RecognitionResult result)
         {
             foreach (var listener in listeners.ToArray()) listener(result);

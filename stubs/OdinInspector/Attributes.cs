@@ -4,7 +4,7 @@ using System;
 
 namespace Sirenix.OdinInspector
 {
-    public enum ButtonSizes { Small, Medium, Large, Gigantic }
+    public enum ButtonSizes { Medium, Large }
 
     [AttributeUsage(AttributeTargets.All)]
     public class ShowInInspectorAttribute : Attribute { }

@@ -1,7 +1,7 @@
 // Stand-in for the Unity Remote Config package (Unity.RemoteConfig): only the members the game
 // calls. FetchConfigs reads "key=value" lines from the local file named by the environment
 // variable PROFIX_REMOTE_CONFIG (a missing file or unset variable gives no keys) and raises
-// FetchCompleted twice on the next frame with a Remote, successful response.
+// FetchCompleted twice on the next frame with a Remote response (requestStatus Success).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -15,12 +15,11 @@ namespace Unity.RemoteConfig
 
     public enum ConfigOrigin { Default, Cached, Remote }
 
-    public enum ConfigRequestStatus { None, Failed, Success, Pending }
+    public enum ConfigRequestStatus { None, Success, Pending }
 
     public struct ConfigResponse
     {
         public ConfigOrigin requestOrigin;
-        public ConfigRequestStatus status;
     }
 
     public class RuntimeConfig
@@ -59,7 +58,7 @@ namespace Unity.RemoteConfig
                 appConfig = config;
                 requestStatus = ConfigRequestStatus.Success;
                 // The service answers a fetch twice: the legacy Remote Settings call, then the fetched settings.
-                var response = new ConfigResponse { requestOrigin = ConfigOrigin.Remote, status = requestStatus };
+                var response = new ConfigResponse { requestOrigin = ConfigOrigin.Remote };
                 FetchCompleted?.Invoke(response);
                 FetchCompleted?.Invoke(response);
             });

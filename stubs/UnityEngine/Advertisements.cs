@@ -5,7 +5,7 @@ using System.Collections.Generic;
 
 namespace UnityEngine.Advertisements
 {
-    public enum ShowResult { Failed, Skipped, Finished }
+    public enum ShowResult { Finished }
 
     public interface IUnityAdsListener
     {
@@ -19,11 +19,8 @@ namespace UnityEngine.Advertisements
     {
         static readonly List<IUnityAdsListener> listeners = new List<IUnityAdsListener>();
 
-        public static bool isInitialized { get; private set; }
-
         public static void Initialize(string gameId, bool testMode = false)
         {
-            isInitialized = true;
             Debug.Log("Advertisement: initialized " + gameId);
         }
 
@@ -31,8 +28,6 @@ namespace UnityEngine.Advertisements
         {
             if (!listeners.Contains(listener)) listeners.Add(listener);
         }
-
-        public static void RemoveListener(IUnityAdsListener listener) { listeners.Remove(listener); }
 
         public static void Show(string placementId)
         {

@@ -2,7 +2,6 @@
 // Animator, AudioSource, AudioClip, TextAsset, PolygonCollider2D, CanvasGroup): plain data holders
 // with no rendering or sound; AudioSource.Play only records what plays.
 using System;
-using System.Collections.Generic;
 
 namespace UnityEngine
 {
@@ -27,47 +26,30 @@ namespace UnityEngine
         public Color color { get; set; } = Color.white;
     }
 
+    // Nothing reads a material's colours or a particle system's state, so they keep none.
     public class Material : Object
     {
-        readonly Dictionary<string, Color> colors = new Dictionary<string, Color>();
-
         internal Material(string name) { this.name = name; }
 
-        public void SetColor(string name, Color value) { colors[name] = value; }
-
-        public Color GetColor(string name) { return colors.TryGetValue(name, out Color c) ? c : default; }
+        public void SetColor(string name, Color value) { }
     }
 
     public class ParticleSystem : Component
     {
-        readonly List<Burst> bursts = new List<Burst>();
+        public EmissionModule emission { get { return new EmissionModule(); } }
 
-        public bool isPlaying { get; private set; }
+        public void Play() { }
 
-        public EmissionModule emission { get { return new EmissionModule(this); } }
-
-        public void Play() { isPlaying = true; }
-
-        public void Stop() { isPlaying = false; }
+        public void Stop() { }
 
         public struct Burst
         {
-            public float time, count;
-
-            public Burst(float _time, float _count) { time = _time; count = _count; }
+            public Burst(float _time, float _count) { }
         }
 
         public struct EmissionModule
         {
-            readonly ParticleSystem system;
-
-            internal EmissionModule(ParticleSystem system) { this.system = system; }
-
-            public void SetBurst(int index, Burst burst)
-            {
-                while (system.bursts.Count <= index) system.bursts.Add(default);
-                system.bursts[index] = burst;
-            }
+            public void SetBurst(int index, Burst burst) { }
         }
     }
 

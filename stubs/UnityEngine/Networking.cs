@@ -16,7 +16,6 @@ namespace UnityEngine.Networking
 
     public class UnityWebRequestAsyncOperation : AsyncOperation
     {
-        public UnityWebRequest webRequest { get; internal set; }
     }
 
     public class UnityWebRequest : System.IDisposable
@@ -34,9 +33,7 @@ namespace UnityEngine.Networking
         public string url { get; set; }
         public Result result { get; private set; }
         public string error { get; private set; }
-        public DownloadHandler downloadHandler { get; set; } = new DownloadHandler();
-        public bool isNetworkError { get { return result == Result.ConnectionError; } }
-        public bool isHttpError { get { return result == Result.ProtocolError; } }
+        public DownloadHandler downloadHandler { get; } = new DownloadHandler();
 
         public void Dispose() { }
 
@@ -44,7 +41,7 @@ namespace UnityEngine.Networking
 
         public UnityWebRequestAsyncOperation SendWebRequest()
         {
-            var op = new UnityWebRequestAsyncOperation { webRequest = this };
+            var op = new UnityWebRequestAsyncOperation();
             Task<HttpResponseMessage> reply = client.GetAsync(Redirect(url));
             Task<byte[]> body = reply.ContinueWith(t => t.Result.Content.ReadAsByteArrayAsync()).Unwrap();
             // Polled on the main thread once a frame, so the game sees the reply between frames.
