@@ -3,6 +3,8 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
+using System.Text.RegularExpressions;
 using Newtonsoft.Json.Linq;
 using Xunit;
 
@@ -50,12 +52,16 @@ public sealed class GameRun : IDisposable
         return output;
     }
 
-    /// <summary>The last screen printed: what follows the screen before it.</summary>
+    /// <summary>The screens printed, in order from 0, each ending with its time line.</summary>
+    public static string[] Screens(string output)
+    {
+        return Regex.Matches(output.Replace("\r", ""), @"(?s).*?^time .*?$", RegexOptions.Multiline).Select(m => m.Value).ToArray();
+    }
+
+    /// <summary>The last screen printed.</summary>
     public static string LastScreen(string output)
     {
-        string[] blocks = output.Replace("\r", "").Split("\ntime ");
-        string last = blocks[blocks.Length - 2];
-        return blocks.Length > 2 ? last.Substring(last.IndexOf('\n') + 1) : last;
+        return Screens(output).Last();
     }
 
     /// <summary>What the last run logged (Debug.Log goes to standard error).</summary>

@@ -33,23 +33,6 @@ public class GameStateTests
         return run.Play(ToItem.Concat(commands).ToArray());
     }
 
-    /// <summary>The screens printed, in order from 0, each with its time line.</summary>
-    static List<string> Screens(string output)
-    {
-        var screens = new List<string>();
-        var screen = new StringBuilder();
-        foreach (string line in output.Replace("\r", "").Split('\n'))
-        {
-            screen.AppendLine(line);
-            if (line.StartsWith("time "))
-            {
-                screens.Add(screen.ToString());
-                screen.Clear();
-            }
-        }
-        return screens;
-    }
-
     /// <summary>A draw command for each gesture the action bar shows, from its shape file.</summary>
     static string[] Shown(string screen)
     {
@@ -125,7 +108,7 @@ public class GameStateTests
     public void DrawingOtherShapesUntilNoDurabilityIsLeftDamagesTheItemForItsPrice()
     {
         using var run = Continue();
-        var screens = Screens(Play(run, Wrong, "screen", Wrong, "screen", "wait 2", "screen"));
+        var screens = GameRun.Screens(Play(run, Wrong, "screen", Wrong, "screen", "wait 2", "screen"));
         Assert.Contains("shieldText: 1", screens[0]);
         Assert.Contains("Gesture_failed", screens[0]);
         Assert.Contains("model: <ItemSprite/c1Letter_damaged.png>", screens[1]);
@@ -137,7 +120,7 @@ public class GameStateTests
     public void TheHammerForcesARepairOrADamageAndWhenNoneIsLeftShowsItsPopup()
     {
         using var run = Continue(tool: "ToolHammer");
-        var screens = Screens(Play(run, Tool, "screen", "wait 2", "screen", Tool, "screen"));
+        var screens = GameRun.Screens(Play(run, Tool, "screen", "wait 2", "screen", Tool, "screen"));
         Assert.Contains(" Hammer", screens[0]);
         Assert.Contains("qty: 0", screens[0]);
         bool repaired = screens[0].Contains("c1Letter_repaired");
@@ -165,7 +148,7 @@ public class GameStateTests
     public void TheTapeAddsDurabilityToTheItemInWork()
     {
         using var run = Continue(tool: "ToolTape");
-        var screens = Screens(Play(run, Wrong, "screen", Tool, "screen"));
+        var screens = GameRun.Screens(Play(run, Wrong, "screen", Tool, "screen"));
         Assert.Contains("shieldText: 1", screens[0]);
         Assert.Contains("shieldText: 2", screens[1]);
         Assert.Contains("Peel_tape", screens[1]);
@@ -200,7 +183,7 @@ public class GameStateTests
     public void TheClockRunningOutClosesTheShopAndOpensTheBill()
     {
         using var run = Continue();
-        var screens = Screens(Play(run, "wait 24", "screen", "wait 4", "screen"));
+        var screens = GameRun.Screens(Play(run, "wait 24", "screen", "wait 4", "screen"));
         Assert.DoesNotContain("panel BillPanel", screens[0]);
         Assert.Contains("panel BillPanel", screens[1]);
         Assert.Contains("title: 第1/3天账单", screens[1]);
@@ -213,7 +196,7 @@ public class GameStateTests
     public void PauseStopsTheClockAndExitReturnsToTheMenu()
     {
         using var run = Continue();
-        var screens = Screens(Play(run, "press Pause", "wait 60", "screen", "click PausePanel RESUME", "wait 10", "screen",
+        var screens = GameRun.Screens(Play(run, "press Pause", "wait 60", "screen", "click PausePanel RESUME", "wait 10", "screen",
             "press Pause", "click PausePanel EXIT", "click GeneralPopupPanel YES", "wait 1", "screen"));
         Assert.Contains("panel PausePanel", screens[0]);
         Assert.Contains("(paused)", screens[0]);
@@ -276,7 +259,7 @@ public class GameStateTests
         }
         using (var run = Continue(tool: "ToolContract", damaged: "\"c1Letter:2\""))
         {
-            var screens = Screens(Play(run, "screen", Wrong, Wrong, "wait 2", "screen"));
+            var screens = GameRun.Screens(Play(run, "screen", Wrong, Wrong, "wait 2", "screen"));
             Assert.Contains("itemPrice: 20(<color=green>1.5</color>)(<color=red>1.8</color>)", screens[0]);
             Assert.Contains("coinBase: -26", screens[1]);
         }
@@ -287,7 +270,7 @@ public class GameStateTests
     {
         // 30 s of level, 10 s while the clock is equipped, 10 s more when it is used.
         using var run = Continue(tool: "ToolClock");
-        var screens = Screens(Play(run, "wait 34", "screen", Tool, "wait 9", "screen", "wait 4", "screen"));
+        var screens = GameRun.Screens(Play(run, "wait 34", "screen", Tool, "wait 9", "screen", "wait 4", "screen"));
         Assert.DoesNotContain("panel BillPanel", screens[0]);
         Assert.DoesNotContain("panel BillPanel", screens[1]);
         Assert.Contains("panel BillPanel", screens[2]);

@@ -29,9 +29,6 @@ public class MenuTests
     static string Start(GameRun run, int place, params string[] more) => Play(run, new[] { Chapter + place + "/button", "click GeneralPopupPanel YES", "wait 1",
         "click CutscenePanel SKIP", "click CutscenePanel CLOSE", "wait 1" }.Concat(Enumerable.Repeat("click DialoguePanel SKIP", 4)).Append("wait 1").Concat(more).Append("screen").ToArray());
 
-    /// <summary>The screens printed, in order.</summary>
-    static string[] Screens(string output) => output.Replace("\r", "").Split("\ntime ");
-
     static int Count(string text, string part) => Regex.Matches(text, Regex.Escape(part)).Count;
 
     #region Journal: chapter select, locks and ending progress
@@ -39,7 +36,7 @@ public class MenuTests
     public void JournalListsChaptersInIndexOrderWithProgressAndLocks()
     {
         using var run = Saved();
-        string[] s = Screens(Play(run, "screen", Chapter + "2/button", Chapter + "3/button", "click ChapterSelectPanel CLOSE", "screen"));
+        string[] s = GameRun.Screens(Play(run, "screen", Chapter + "2/button", Chapter + "3/button", "click ChapterSelectPanel CLOSE", "screen"));
         // chapters 2 (COMPLETE_CHAPTER) and 3 (PREMIUM) are locked; their buttons do nothing
         Assert.Equal("教程;第一章 丢失的信;第二章 古董花瓶;第三章 钢琴之夜", string.Join(";", Regex.Matches(s[0], "chapterName: (.*)").Select(m => m.Groups[1].Value)));
         Assert.Contains("progressTxt: 0 / 5", s[0]);
@@ -67,7 +64,7 @@ public class MenuTests
     public void EndingProgressShowsCompletedEndingsAndClosesTheDescriptionFirst()
     {
         using var run = Saved(new[] { "endingC1SideGood" });
-        string[] s = Screens(Play(run, Chapter + "1/progressBtn", "wait 1", "screen",
+        string[] s = GameRun.Screens(Play(run, Chapter + "1/progressBtn", "wait 1", "screen",
             "press " + Ending + "#2", "screen",
             "click EndingProgressPanel CLOSE", "screen", "click EndingProgressPanel CLOSE", "screen"));
         Assert.Equal(5, Count(s[0], Ending));
@@ -85,7 +82,7 @@ public class MenuTests
     public void ChoosingAChapterPlaysItsIntroThenTheRewardDrawThenTheLoadout()
     {
         using var run = Saved(C1Endings); // all five: the three rewards
-        string[] s = Screens(Play(run, Chapter + "1/button", "screen", "click GeneralPopupPanel NO", "screen",
+        string[] s = GameRun.Screens(Play(run, Chapter + "1/button", "screen", "click GeneralPopupPanel NO", "screen",
             Chapter + "1/button", "click GeneralPopupPanel YES", "wait 1", "screen", "click CutscenePanel SKIP", "click CutscenePanel CLOSE", "wait 1",
             "screen", "click DialoguePanel SKIP", "click DialoguePanel SKIP", "screen", "click DialoguePanel SKIP", "click DialoguePanel SKIP", "wait 1",
             "click RewardPanel CHEST_0", "click RewardPanel CHEST_1", "click RewardPanel CHEST_2", "wait 1", "screen", "click RewardPanel CLOSE", "wait 3", "screen"));
@@ -135,7 +132,7 @@ public class MenuTests
     public void CollectionUnlocksRepairedItemsFiltersByChapterAndShowsTheCard()
     {
         using var run = Saved(repaired: new[] { "c1Teapot:3", "tutKey:1" }, damaged: new[] { "c1Teapot:1" });
-        string[] s = Screens(run.Play(Menu.Concat(new[] { "tap Collection", "wait 1", "screen", "press CollectionPanel/filter 2", "screen",
+        string[] s = GameRun.Screens(run.Play(Menu.Concat(new[] { "tap Collection", "wait 1", "screen", "press CollectionPanel/filter 2", "screen",
             "press CollectionPanel/content/CollectionPanel.itemObject#4", "screen", "click CollectionPanel CLOSE_DESC", "press CollectionPanel/filter 0", "screen" }).ToArray()));
         Assert.Equal(15, Count(s[0], Cell));
         Assert.Equal(13, Count(s[0], "(disabled)\n  block: <block>"));
@@ -160,12 +157,12 @@ public class MenuTests
     public void PauseAtTheMenuHasNoCloseButtonAndResumes()
     {
         using var run = Saved();
-        string[] s = Screens(run.Play(Menu.Concat(new[] { "press Pause", "screen", "click PausePanel RESUME", "screen" }).ToArray()));
+        string[] s = GameRun.Screens(run.Play(Menu.Concat(new[] { "press Pause", "screen", "click PausePanel RESUME", "screen" }).ToArray()));
         Assert.Contains("panel PausePanel", s[0]);
         Assert.DoesNotContain("closeBtn", s[0]);
-        Assert.Matches(@"^\S+ \(paused\)", s[1]);
+        Assert.Contains("(paused)", s[0]);
         Assert.DoesNotContain("panel PausePanel", s[1]);
-        Assert.DoesNotContain("(paused)", s[2]);
+        Assert.DoesNotContain("(paused)", s[1]);
     }
     #endregion
 }
