@@ -146,6 +146,10 @@ public partial class Host
         pause.volumeOff = new Sprite("volumeOff");
         var toolHud = Find<ToolHUD>();
         toolHud.placeHolder = Prefab("placeHolder", ".:I");
+        // What hides the tool HUD: "cover" shows on screen while it is up.
+        toolHud.cover = Prefab("cover", ".:M").transform;
+        toolHud.cover.SetParent(toolHud.transform, false);
+        toolHud.cover.gameObject.SetActive(false);
     }
 
     /// <summary>A hidden overlay of the panel that holds the parts in the named fields.</summary>
