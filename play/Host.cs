@@ -67,7 +67,7 @@ public partial class Host
         clock.goldenOverlay = New("goldenOverlay", clock.transform);
         clock.goldenOverlay.AddComponent<Image>().sprite = new Sprite("goldenOverlay");
         clock.goldenOverlay.SetActive(false);
-        Find<GameLauncher>(Add("GameLauncher", typeof(GameLauncher))).loadingScreen = Find<LoadingScreen>();
+        Add("GameLauncher", typeof(GameLauncher)).GetComponent<GameLauncher>().loadingScreen = Find<LoadingScreen>();
         foreach (ButtonType type in new[] { ButtonType.Shop, ButtonType.Pause })
         {
             GameObject go = Add(type.ToString(), typeof(UIButton));
@@ -97,9 +97,9 @@ public partial class Host
         return go;
     }
 
-    T Find<T>(GameObject go = null) where T : Component
+    T Find<T>() where T : Component
     {
-        return go != null ? go.GetComponent<T>() : sceneRoot.GetComponentsInChildren<T>(true).FirstOrDefault();
+        return sceneRoot.GetComponentsInChildren<T>(true).FirstOrDefault();
     }
 
     static void Label(Button button, string text)
