@@ -4,6 +4,7 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Text;
 using System.Text.RegularExpressions;
 using Newtonsoft.Json.Linq;
 using Xunit;
@@ -33,7 +34,8 @@ public sealed class GameRun : IDisposable
         return this;
     }
 
-    public string Play(params string[] commands)
+    /// <summary>The game's start in a process of its own with this save folder.</summary>
+    public Process Start()
     {
         var start = new ProcessStartInfo("dotnet", Path.Combine(AppContext.BaseDirectory, "Play.dll"))
         {
@@ -42,7 +44,12 @@ public sealed class GameRun : IDisposable
             RedirectStandardError = true,
         };
         start.Environment["PROFIX_DATA"] = saveFolder;
-        using Process process = Process.Start(start);
+        return Process.Start(start);
+    }
+
+    public string Play(params string[] commands)
+    {
+        using Process process = Start();
         var errors = process.StandardError.ReadToEndAsync();
         process.StandardInput.WriteLine(string.Join("\n", commands));
         process.StandardInput.Close();
@@ -64,11 +71,57 @@ public sealed class GameRun : IDisposable
         return Screens(output).Last();
     }
 
+    /// <summary>A draw command for each stroke of each gesture the action bar shows, from its shape file.</summary>
+    public static string[] Shown(string screen)
+    {
+        return screen.Split('\n').Where(l => l.Contains("actionIcon: <GestureSprite/"))
+            .Select(l => l.Substring(l.IndexOf('/') + 1).Replace(".png>", "").Trim())
+            .SelectMany(id => File.ReadAllLines(Path.Combine(UnityEngine.Engine.AssetsPath, "Gesture", id + ".txt")).Select(s => "draw " + s)).ToArray();
+    }
+
     /// <summary>What the last run logged (Debug.Log goes to standard error).</summary>
     public string Log { get; private set; }
 
     public void Dispose()
     {
         if (Directory.Exists(saveFolder)) Directory.Delete(saveFolder, true);
+    }
+}
+
+/// <summary>The game played a few commands at a time, so a test can act on what a screen shows.</summary>
+public sealed class Session : IDisposable
+{
+    readonly Process process;
+    readonly StringBuilder log = new StringBuilder();
+
+    public Session(GameRun run)
+    {
+        process = run.Start();
+        process.ErrorDataReceived += (sender, e) => log.AppendLine(e.Data);
+        process.BeginErrorReadLine();
+    }
+
+    /// <summary>Runs the commands, then returns the screen printed after them.</summary>
+    public string Screen(params string[] commands)
+    {
+        foreach (string command in commands.Append("screen")) process.StandardInput.WriteLine(command);
+        var text = new StringBuilder();
+        string line;
+        while ((line = process.StandardOutput.ReadLine()) != null && !line.StartsWith("time ")) text.AppendLine(line);
+        return text.ToString().Replace("\r", "");
+    }
+
+    /// <summary>Ends the game; returns what it logged.</summary>
+    public string End()
+    {
+        process.StandardInput.Close();
+        process.WaitForExit();
+        return log.ToString();
+    }
+
+    public void Dispose()
+    {
+        if (!process.HasExited) End();
+        process.Dispose();
     }
 }

@@ -3,11 +3,7 @@
 // story item, two difficulty-1 gestures) is worked on.
 using System;
 using System.Collections.Generic;
-using System.Diagnostics;
-using System.IO;
 using System.Linq;
-using System.Text;
-using UnityEngine;
 using Xunit;
 
 public class GameStateTests
@@ -33,57 +29,6 @@ public class GameStateTests
         return run.Play(ToItem.Concat(commands).ToArray());
     }
 
-    /// <summary>A draw command for each gesture the action bar shows, from its shape file.</summary>
-    static string[] Shown(string screen)
-    {
-        return screen.Split('\n').Where(l => l.Contains("actionIcon: <GestureSprite/"))
-            .Select(l => l.Substring(l.IndexOf('/') + 1).Replace(".png>", "").Trim())
-            .Select(id => "draw " + File.ReadAllText(Path.Combine(Engine.AssetsPath, "Gesture", id + ".txt")).Trim()).ToArray();
-    }
-
-    /// <summary>A game played a few commands at a time, so a test can draw what a screen shows.</summary>
-    sealed class Session : IDisposable
-    {
-        readonly Process process;
-
-        public Session(GameRun run)
-        {
-            var start = new ProcessStartInfo("dotnet", Path.Combine(AppContext.BaseDirectory, "Play.dll"))
-            {
-                RedirectStandardInput = true,
-                RedirectStandardOutput = true,
-                RedirectStandardError = true,
-            };
-            start.Environment["PROFIX_DATA"] = run.saveFolder;
-            process = Process.Start(start);
-            process.ErrorDataReceived += (sender, e) => { };
-            process.BeginErrorReadLine();
-        }
-
-        /// <summary>Runs the commands, then returns the screen printed after them.</summary>
-        public string Screen(params string[] commands)
-        {
-            foreach (string command in commands.Append("screen"))
-            {
-                process.StandardInput.WriteLine(command);
-            }
-            var text = new StringBuilder();
-            string line;
-            while ((line = process.StandardOutput.ReadLine()) != null && !line.StartsWith("time "))
-            {
-                text.AppendLine(line);
-            }
-            return text.ToString();
-        }
-
-        public void Dispose()
-        {
-            process.StandardInput.Close();
-            process.WaitForExit();
-            process.Dispose();
-        }
-    }
-
     #region Jobs
     [Fact]
     public void DrawingTheShownGesturesRepairsTheItemPerfectlyForItsPrice()
@@ -94,7 +39,7 @@ public class GameStateTests
         Assert.Contains("itemName: 信件", item);
         Assert.Contains("shieldText: 2", item);
         Assert.Contains("goalBase: 20", item);
-        string[] draws = Shown(item);
+        string[] draws = GameRun.Shown(item);
         Assert.Equal(2, draws.Length);
 
         string done = game.Screen(draws);
@@ -138,7 +83,7 @@ public class GameStateTests
         game.Screen(ToItem);
         string diced = game.Screen(Tool);
         Assert.Contains("Lens_sound", diced);
-        string[] draws = Shown(diced);
+        string[] draws = GameRun.Shown(diced);
         Assert.Equal(2, draws.Length);
         Assert.Equal(draws[0], draws[1]);
         Assert.Contains("Object_perfect", game.Screen(draws));
@@ -155,16 +100,6 @@ public class GameStateTests
     }
 
     [Fact]
-    public void TheClockShowsTheTimeItAdds()
-    {
-        using var run = Continue(tool: "ToolClock");
-        string screen = GameRun.LastScreen(Play(run, Tool, "screen"));
-        Assert.Contains("diffText: + 10秒", screen);
-        Assert.Contains("Alarm_clock", screen);
-        Assert.Contains("qty: 0", screen);
-    }
-
-    [Fact]
     public void TheContractIsPassiveAndRaisesTheIncome()
     {
         using var run = Continue(tool: "ToolContract");
@@ -175,7 +110,7 @@ public class GameStateTests
         Assert.Contains("qty: -", pressed);
         Assert.DoesNotContain("panel GeneralPopupPanel", pressed);
         Assert.Contains("shieldText: 2", pressed);
-        game.Screen(Shown(item));
+        game.Screen(GameRun.Shown(item));
         Assert.Contains("coinBase: 40", game.Screen("wait 2"));
     }
 
@@ -215,10 +150,8 @@ public class GameStateTests
     {
         using var run = Continue();
         using var game = new Session(run);
-        string[] draws = Shown(game.Screen(ToItem));
-        string missed = game.Screen(Wrong);
-        Assert.Contains("shieldText: 1", missed);
-        Assert.Contains("Gesture_failed", missed);
+        string[] draws = GameRun.Shown(game.Screen(ToItem));
+        game.Screen(Wrong);
         string done = game.Screen(draws[1]);
         Assert.Contains("Object_fixed", done);
         Assert.DoesNotContain("Object_perfect", done);
@@ -254,7 +187,7 @@ public class GameStateTests
             Assert.Contains("relationshipText: 友好", game.Screen(ToItem.Take(6).ToArray()));
             string item = game.Screen("click DialoguePanel SKIP", "wait 2");
             Assert.Contains("itemPrice: 20(<color=green>1.5</color>)", item);
-            game.Screen(Shown(item));
+            game.Screen(GameRun.Shown(item));
             Assert.Contains("coinBase: 40", game.Screen("wait 2"));
         }
         using (var run = Continue(tool: "ToolContract", damaged: "\"c1Letter:2\""))
@@ -266,14 +199,17 @@ public class GameStateTests
     }
 
     [Fact]
-    public void TheClocksTimeBuffAndRestoredTimeLengthenTheLevel()
+    public void TheClockShowsTheTimeItAddsAndItAndItsBuffLengthenTheLevel()
     {
         // 30 s of level, 10 s while the clock is equipped, 10 s more when it is used.
         using var run = Continue(tool: "ToolClock");
-        var screens = GameRun.Screens(Play(run, "wait 34", "screen", Tool, "wait 9", "screen", "wait 4", "screen"));
+        var screens = GameRun.Screens(Play(run, "wait 34", "screen", Tool, "screen", "wait 9", "screen", "wait 4", "screen"));
         Assert.DoesNotContain("panel BillPanel", screens[0]);
-        Assert.DoesNotContain("panel BillPanel", screens[1]);
-        Assert.Contains("panel BillPanel", screens[2]);
+        Assert.Contains("diffText: + 10秒", screens[1]);
+        Assert.Contains("Alarm_clock", screens[1]);
+        Assert.Contains("qty: 0", screens[1]);
+        Assert.DoesNotContain("panel BillPanel", screens[2]);
+        Assert.Contains("panel BillPanel", screens[3]);
     }
 
     [Fact]

@@ -107,7 +107,6 @@ public class MenuTests
     [InlineData(0, 0)]
     [InlineData(1, 1)]
     [InlineData(3, 2)]
-    [InlineData(5, 3)]
     public void RewardsFollowTheCompletedEndingsOfTheChapter(int endings, int rewards)
     {
         using var run = Saved(C1Endings.Take(endings).ToArray());

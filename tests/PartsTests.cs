@@ -90,11 +90,13 @@ public class PartsTests
         Engine.Reset();
         string file = Path.GetTempFileName();
         File.WriteAllText(file, "TEST_FLIGHT_chapter2=true\n");
-        bool? answer = null;
+        bool? answer = null, unset = null;
         try
         {
             Environment.SetEnvironmentVariable("PROFIX_REMOTE_CONFIG", file);
             new RemoteSettingConnector("chapter2").RequestTestFlightConfig(value => answer = value);
+            Engine.Run(1f);
+            new RemoteSettingConnector("chapter3").RequestTestFlightConfig(value => unset = value);
             Engine.Run(1f);
         }
         finally
@@ -103,6 +105,7 @@ public class PartsTests
             File.Delete(file);
         }
         Assert.True(answer);
+        Assert.False(unset);
     }
 
     [Fact]

@@ -1,10 +1,8 @@
-// The end of a level (issue 7): its jobs played from the game's start on a saved chapter 1, and
+// The end of a level: its jobs played from the game's start on a saved chapter 1, and
 // the rules they rest on, in-process where the code is reachable.
 using System;
-using System.Diagnostics;
 using System.IO;
 using System.Linq;
-using System.Text;
 using UnityEngine;
 using Xunit;
 
@@ -22,73 +20,30 @@ public class ResultTests
     static bool Matches(string pattern, string condition, StoryEndingCondition rule) =>
         UnlockManager.CheckIfEndingMatched(pattern.Select(c => c == '1').ToList(), condition, rule);
 
-    /// <summary>The game played a few commands at a time.</summary>
-    sealed class Game : IDisposable
+    /// <summary>The door opened: the first item is in work.</summary>
+    static string Open(Session game) => game.Screen("wait 2", "click StartPanel CONTINUE", "wait 1", "click DialoguePanel FORCE_CLOSE",
+        "wait 1", "tap Door", "wait 2", "click DialoguePanel FORCE_CLOSE", "wait 3");
+
+    /// <summary>Runs out the clock, closing each dialogue, until the bill.</summary>
+    static string UntilBill(Session game)
     {
-        readonly Process process;
-        readonly StringBuilder log = new StringBuilder();
-
-        public Game(GameRun run)
+        string screen = game.Screen("wait 1");
+        for (int i = 0; i < 40 && !screen.Contains("panel BillPanel"); i++)
         {
-            var start = new ProcessStartInfo("dotnet", Path.Combine(AppContext.BaseDirectory, "Play.dll"))
-            { RedirectStandardInput = true, RedirectStandardOutput = true, RedirectStandardError = true };
-            start.Environment["PROFIX_DATA"] = run.saveFolder;
-            process = Process.Start(start);
-            process.ErrorDataReceived += (sender, e) => log.AppendLine(e.Data);
-            process.BeginErrorReadLine();
+            screen = game.Screen(screen.Contains("panel DialoguePanel") ? "click DialoguePanel FORCE_CLOSE" : "wait 3");
         }
-
-        public string End()
-        {
-            process.StandardInput.Close();
-            process.WaitForExit();
-            return log.ToString();
-        }
-
-        public string Screen(params string[] commands)
-        {
-            foreach (string command in commands.Append("screen")) process.StandardInput.WriteLine(command);
-            var text = new StringBuilder();
-            string line;
-            while ((line = process.StandardOutput.ReadLine()) != null && !line.StartsWith("time ")) text.AppendLine(line);
-            return text.ToString().Replace("\r", "");
-        }
-
-        /// <summary>The door opened: the first item is in work.</summary>
-        public string Open() => Screen("wait 2", "click StartPanel CONTINUE", "wait 1", "click DialoguePanel FORCE_CLOSE",
-            "wait 1", "tap Door", "wait 2", "click DialoguePanel FORCE_CLOSE", "wait 3");
-
-        public string Draw(string screen) => Screen(screen.Split('\n').Where(l => l.Contains("actionIcon: <GestureSprite/"))
-            .Select(l => l.Substring(l.IndexOf('/') + 1).Replace(".png>", "").Trim())
-            .SelectMany(id => File.ReadAllLines(Path.Combine(Engine.AssetsPath, "Gesture", id + ".txt")).Select(s => "draw " + s)).ToArray());
-
-        /// <summary>Runs out the clock, closing each dialogue, until the bill.</summary>
-        public string UntilBill()
-        {
-            string screen = Screen("wait 1");
-            for (int i = 0; i < 40 && !screen.Contains("panel BillPanel"); i++)
-            {
-                screen = Screen(screen.Contains("panel DialoguePanel") ? "click DialoguePanel FORCE_CLOSE" : "wait 3");
-            }
-            return screen;
-        }
-
-        public void Dispose()
-        {
-            if (!process.HasExited) End();
-            process.Dispose();
-        }
+        return screen;
     }
 
     [Fact]
     public void PassBillsTheItemsAndGoesOnWithTheSideStory()
     {
         using var run = Saved(1, 10);
-        using (var game = new Game(run))
+        using (var game = new Session(run))
         {
-            string item = game.Open();
-            game.Draw(item);
-            string bill = game.UntilBill();
+            string item = Open(game);
+            game.Screen(GameRun.Shown(item));
+            string bill = UntilBill(game);
             Assert.Contains("title: 第1/3天账单", bill);
             Assert.Contains("entryName: 今日目标\n  entryValue: -20", bill);
             Assert.Contains("entryName: 剩余金币\n  entryValue: +10", bill);
@@ -110,9 +65,9 @@ public class ResultTests
     {
         // The radio, the main story's first item, damaged on day 2: the NOT_EQUAL ending.
         using var run = Saved(3, 100, "storyC1Main", "'2@[{itemRefId:\\'c1Radio\\',price:20}]'");
-        using var game = new Game(run);
-        game.Open();
-        Assert.Contains("title: 第3/3天账单", game.UntilBill());
+        using var game = new Session(run);
+        Open(game);
+        Assert.Contains("title: 第3/3天账单", UntilBill(game));
         Assert.Contains("干得好", game.Screen("click BillPanel CLOSE", "wait 1"));
         Assert.Contains("panel CutscenePanel", game.Screen("click DialoguePanel FORCE_CLOSE", "wait 1"));
         string banner = game.Screen("click CutscenePanel CLOSE", "wait 2");
@@ -140,9 +95,9 @@ public class ResultTests
     public void FailPlaysTheFailEndingThenTheMenu()
     {
         using var run = Saved(1, 10);
-        using var game = new Game(run);
-        game.Open();
-        Assert.Contains("entryName: 剩余金币\n  entryValue: -10", game.UntilBill());
+        using var game = new Session(run);
+        Open(game);
+        Assert.Contains("entryName: 剩余金币\n  entryValue: -10", UntilBill(game));
         Assert.Contains("付不起账单", game.Screen("click BillPanel CLOSE", "wait 1"));
         game.Screen("click DialoguePanel FORCE_CLOSE", "wait 1");
         string banner = game.Screen("click CutscenePanel CLOSE", "wait 2");
@@ -159,12 +114,12 @@ public class ResultTests
     public void AchievementsShowInTurnAndReachARank()
     {
         using var run = Saved(1, 10);
-        using var game = new Game(run);
-        string item = game.Open();
+        using var game = new Session(run);
+        string item = Open(game);
         // A first, perfect repair: two achievements at once, shown in turn.
-        Assert.Contains("achvTitle: 第一次修理", game.Draw(item) + game.Screen("wait 1"));
+        Assert.Contains("achvTitle: 第一次修理", game.Screen(GameRun.Shown(item)) + game.Screen("wait 1"));
         Assert.Contains("achvTitle: 完美", game.Screen("wait 3.5"));
-        game.UntilBill();
+        UntilBill(game);
         game.Screen("click BillPanel CLOSE", "wait 1", "click DialoguePanel FORCE_CLOSE", "wait 1");
         // 5 + 5 + 10 (perfect day) reach rank 2 at 20, whose own 10 adds to it.
         string panel = game.Screen("tap AchievementWall", "wait 1");
@@ -201,10 +156,10 @@ public class ResultTests
     public void ZeroBalancePassesAndNoEntryItemGivesTheMainStory()
     {
         using var run = Saved(1, 20);
-        using (var game = new Game(run))
+        using (var game = new Session(run))
         {
-            game.Open();
-            Assert.Contains("entryName: 剩余金币\n  entryValue: 0", game.UntilBill());
+            Open(game);
+            Assert.Contains("entryName: 剩余金币\n  entryValue: 0", UntilBill(game));
             game.Screen("click BillPanel CLOSE", "wait 1");
             string log = game.End();
             Assert.Contains("passed", log);

@@ -2,7 +2,6 @@
 // onComplete, the ending and the menu; and the helpers' rules.
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using Xunit;
 
@@ -55,9 +54,7 @@ public class TutorialTests
     /// <summary>A new game (the first-launch intro seen); returns the screens printed.</summary>
     static string[] Play(IEnumerable<string> commands)
     {
-        using var run = new GameRun();
-        Directory.CreateDirectory(run.saveFolder);
-        File.WriteAllText(Path.Combine(run.saveFolder, "PlayerPrefs.txt"), "FIRST_TIME=1");
+        using var run = new GameRun().NoIntro();
         return run.Play(commands.ToArray()).Replace("\r", "").Split("\ntime ");
     }
 
