@@ -48,31 +48,18 @@ public static class ClientUtil
         Dictionary<string, string> result = new Dictionary<string, string>();
         foreach (string entry in StringToList(value, entrySeparator))
         {
-            if (entry.Length == 0)
-            {
-                continue;
-            }
             int split = entry.IndexOf(keySeparator);
-            if (split < 0)
-            {
-                Debug.LogError("No key separator in:" + entry);
-                continue;
-            }
             result[entry.Substring(0, split).Trim()] = entry.Substring(split + 1).Trim();
         }
         return result;
     }
 
     /// <summary>
-    /// Reads save lines such as "key:3"; a missing list gives an empty dictionary.
+    /// Reads save lines such as "key:3".
     /// </summary>
     public static Dictionary<string, int> ListToDictionary(List<string> list, char separator)
     {
         Dictionary<string, int> result = new Dictionary<string, int>();
-        if (list == null)
-        {
-            return result;
-        }
         foreach (string line in list)
         {
             int split = line.LastIndexOf(separator);
@@ -114,15 +101,13 @@ public static class ClientUtil
     }
 
     /// <summary>
-    /// "#RRGGBB" or "#RRGGBBAA", with or without the '#'.
+    /// "#RRGGBB".
     /// </summary>
     public static Color hexToColor(this string hex)
     {
-        hex = hex.Trim().TrimStart('#');
-        float r = int.Parse(hex.Substring(0, 2), NumberStyles.HexNumber) / 255f;
-        float g = int.Parse(hex.Substring(2, 2), NumberStyles.HexNumber) / 255f;
-        float b = int.Parse(hex.Substring(4, 2), NumberStyles.HexNumber) / 255f;
-        float a = hex.Length >= 8 ? int.Parse(hex.Substring(6, 2), NumberStyles.HexNumber) / 255f : 1f;
-        return new Color(r, g, b, a);
+        float r = int.Parse(hex.Substring(1, 2), NumberStyles.HexNumber) / 255f;
+        float g = int.Parse(hex.Substring(3, 2), NumberStyles.HexNumber) / 255f;
+        float b = int.Parse(hex.Substring(5, 2), NumberStyles.HexNumber) / 255f;
+        return new Color(r, g, b);
     }
 }

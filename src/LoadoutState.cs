@@ -7,7 +7,6 @@
  * GameState; the three trigger handlers live only between Enter and Exit.
  */
 using System.Collections;
-using System.Collections.Generic;
 using UnityEngine;
 
 public class LoadoutState : AState

@@ -51,14 +51,9 @@ public class Pooler
 
     GameObject Take()
     {
-        // Copies destroyed with their scene are skipped.
-        while (free.Count > 0)
+        if (free.Count > 0)
         {
-            GameObject obj = free.Pop();
-            if (obj != null)
-            {
-                return obj;
-            }
+            return free.Pop();
         }
         return MakeCopy();
     }

@@ -3,7 +3,6 @@
 // (an address is a path there, a label a folder: TextAsset, AudioClip and Sprite), or from objects
 // that the host registers in code with Addressables.Register. Results arrive on a later frame.
 using System;
-using System.Buffers.Binary;
 using System.Collections;
 using System.Collections.Generic;
 using System.IO;
@@ -192,8 +191,8 @@ namespace UnityEngine.AddressableAssets
             return found.Where(o => o != null).OfType<T>().ToList();
         }
 
-        /// <summary>A text file is a TextAsset; any file is a blank AudioClip, or a Sprite (of the PNG's
-        /// size) named after the file.</summary>
+        /// <summary>A text file is a TextAsset; any file is a blank AudioClip, or a blank Sprite, named
+        /// after the file.</summary>
         static Object FromFile<T>(string path)
         {
             string name = Path.GetFileNameWithoutExtension(path);
@@ -208,9 +207,7 @@ namespace UnityEngine.AddressableAssets
             }
             else if (typeof(T) == typeof(Sprite))
             {
-                byte[] b = File.ReadAllBytes(path);
-                bool png = b.Length >= 24 && b[1] == 'P' && b[2] == 'N' && b[3] == 'G';
-                asset = png ? new Sprite(name, BinaryPrimitives.ReadInt32BigEndian(b.AsSpan(16)), BinaryPrimitives.ReadInt32BigEndian(b.AsSpan(20))) : new Sprite(name);
+                asset = new Sprite(name);
             }
             if (asset != null) asset.name = name;
             return asset;

@@ -15,7 +15,7 @@ namespace Unity.RemoteConfig
 
     public enum ConfigOrigin { Default, Cached, Remote }
 
-    public enum ConfigRequestStatus { None, Success, Pending }
+    public enum ConfigRequestStatus { Success, Pending }
 
     public struct ConfigResponse
     {

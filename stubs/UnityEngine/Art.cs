@@ -5,19 +5,15 @@ using System;
 
 namespace UnityEngine
 {
-    /// <summary>A picture of width x height pixels at 100 pixels per unit; no pixels are kept.</summary>
+    /// <summary>A blank picture of 1x1 pixel at 100 pixels per unit; no pixels are kept.</summary>
     public class Sprite : Object
     {
-        readonly int width, height;
-
-        public Sprite(string name, int width = 1, int height = 1)
+        public Sprite(string name)
         {
             this.name = name;
-            this.width = width;
-            this.height = height;
         }
 
-        public Bounds bounds { get { return new Bounds(Vector3.zero, new Vector3(width / 100f, height / 100f, 0.2f)); } }
+        public Bounds bounds { get { return new Bounds(Vector3.zero, new Vector3(0.01f, 0.01f, 0.2f)); } }
     }
 
     public class SpriteRenderer : Component

@@ -16,14 +16,12 @@ namespace UnityEngine
         public static float FrameStep = 1f / 30f;
         /// <summary>The scene that new root objects belong to; AssetScene keeps them out of play.</summary>
         public static string buildingScene = "Game";
-        public static readonly List<Exception> exceptions = new List<Exception>();
 
         internal static readonly List<GameObject> roots = new List<GameObject>();
         internal static readonly List<Behaviour> behaviours = new List<Behaviour>();
         internal static readonly List<Coroutine> coroutines = new List<Coroutine>();
         internal static readonly List<PendingInvoke> invokes = new List<PendingInvoke>();
         internal static readonly List<Object> pendingDestroy = new List<Object>();
-        static readonly List<KeyValuePair<float, Object>> delayedDestroy = new List<KeyValuePair<float, Object>>();
         static List<Action> later = new List<Action>();
         static readonly Dictionary<(Type, string), MethodInfo> methodCache = new Dictionary<(Type, string), MethodInfo>();
         static string assetsPath;
@@ -51,7 +49,6 @@ namespace UnityEngine
                 }
                 return assetsPath;
             }
-            set { assetsPath = value; }
         }
 
         public static void Later(Action action) { later.Add(action); }
@@ -89,11 +86,6 @@ namespace UnityEngine
                 if (i.owner) Guard(() => FindMethod(i.owner.GetType(), i.method).Invoke(i.owner, null));
             }
             ResumeCoroutines(false);
-            foreach (var d in delayedDestroy.Where(d => d.Key <= Time.time).ToList())
-            {
-                delayedDestroy.Remove(d);
-                pendingDestroy.Add(d.Value);
-            }
             CallAll("LateUpdate");
             ResumeCoroutines(true);
             foreach (Object o in pendingDestroy.ToList()) DestroyNow(o);
@@ -110,9 +102,7 @@ namespace UnityEngine
             coroutines.Clear();
             invokes.Clear();
             pendingDestroy.Clear();
-            delayedDestroy.Clear();
             later.Clear();
-            exceptions.Clear();
             buildingScene = "Game";
             Time.Reset();
             SceneManagement.SceneManager.Reset();
@@ -150,7 +140,7 @@ namespace UnityEngine
             return result;
         }
 
-        /// <summary>Runs an action; an exception is logged and kept, as Unity logs and goes on.</summary>
+        /// <summary>Runs an action; an exception is logged, as Unity logs and goes on.</summary>
         internal static void Guard(Action action)
         {
             try
@@ -160,7 +150,6 @@ namespace UnityEngine
             catch (Exception e)
             {
                 Exception inner = e is TargetInvocationException t && t.InnerException != null ? t.InnerException : e;
-                exceptions.Add(inner);
                 Debug.LogException(inner);
             }
         }
@@ -199,11 +188,6 @@ namespace UnityEngine
             {
                 if (child.gameObject.activeSelf && go.activeInHierarchy == nowActive) ActiveChanged(child.gameObject, nowActive);
             }
-        }
-
-        internal static void DelayDestroy(Object obj, float delay)
-        {
-            delayedDestroy.Add(new KeyValuePair<float, Object>(Time.time + delay, obj));
         }
 
         internal static void DestroyNow(Object obj)
@@ -252,7 +236,7 @@ namespace UnityEngine
         #region Coroutines
         internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine)
         {
-            var c = new Coroutine { owner = owner, routine = routine };
+            var c = new Coroutine { owner = owner };
             c.stack.Push(routine);
             if (!owner.gameObject.activeInHierarchy)
             {
@@ -462,7 +446,6 @@ namespace UnityEngine
     public sealed class Coroutine : YieldInstruction
     {
         internal MonoBehaviour owner;
-        internal IEnumerator routine;
         internal readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
         internal bool done, endOfFrame;
         internal int stepFrame;
@@ -514,25 +497,12 @@ namespace UnityEngine
 
     public class AsyncOperation : YieldInstruction
     {
-        Action<AsyncOperation> onCompleted;
-
         public bool isDone { get; private set; }
 
-        public event Action<AsyncOperation> completed
-        {
-            add
-            {
-                if (isDone) value(this);
-                else onCompleted += value;
-            }
-            remove { onCompleted -= value; }
-        }
-
-        /// <summary>Stand-in hook: marks the operation done and tells the listeners.</summary>
+        /// <summary>Stand-in hook: marks the operation done.</summary>
         public void Complete()
         {
             isDone = true;
-            onCompleted?.Invoke(this);
         }
     }
 }

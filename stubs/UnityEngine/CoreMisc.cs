@@ -85,8 +85,8 @@ namespace UnityEngine
 
     public static class Screen
     {
-        public static int width { get; set; } = 1080;
-        public static int height { get; set; } = 1920;
+        public static int width { get; } = 1080;
+        public static int height { get; } = 1920;
     }
 
     /// <summary>The host presses keys for one frame with PressKey.</summary>
@@ -101,11 +101,10 @@ namespace UnityEngine
         internal static void EndFrame() { down.Clear(); }
     }
 
+    /// <summary>The keys the gesture table maps, and the one InputHandler gives its not-recognised gesture.</summary>
     public enum KeyCode
     {
-        None, Space, Return, Escape, Tab, Backspace, UpArrow, DownArrow, LeftArrow, RightArrow,
-        Alpha0, Alpha1, Alpha2, Alpha3, Alpha4, Alpha5, Alpha6, Alpha7, Alpha8, Alpha9,
-        A, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z
+        Alpha1, Alpha2, Alpha3, Alpha4, Alpha5, Alpha6, A
     }
 
     /// <summary>An orthographic camera at its transform's position: orthographicSize world units
@@ -145,11 +144,9 @@ namespace UnityEngine
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
     public class RequireComponent : Attribute
     {
-        public readonly Type m_Type0, m_Type1;
+        public readonly Type m_Type0;
 
         public RequireComponent(Type type) { m_Type0 = type; }
-
-        public RequireComponent(Type type, Type type2) { m_Type0 = type; m_Type1 = type2; }
     }
 }
 

@@ -40,11 +40,10 @@ namespace UnityEngine
 
         public static T Instantiate<T>(T original, Transform parent, bool instantiateInWorldSpace) where T : Object { return (T)Engine.Clone(original, parent); }
 
-        public static void Destroy(Object obj, float t = 0f)
+        public static void Destroy(Object obj)
         {
             if (obj is null) return;
-            if (t > 0f) Engine.DelayDestroy(obj, t);
-            else Engine.pendingDestroy.Add(obj);
+            Engine.pendingDestroy.Add(obj);
         }
 
         public static void DontDestroyOnLoad(Object obj) { }
@@ -103,10 +102,7 @@ namespace UnityEngine
             if (typeof(Transform).IsAssignableFrom(type)) return transform;
             foreach (RequireComponent req in type.GetCustomAttributes(typeof(RequireComponent), true))
             {
-                foreach (Type r in new[] { req.m_Type0, req.m_Type1 })
-                {
-                    if (r != null && GetComponent(r) == null) AddComponent(r);
-                }
+                if (GetComponent(req.m_Type0) == null) AddComponent(req.m_Type0);
             }
             var c = (Component)Activator.CreateInstance(type, true);
             c.Attach(this);
@@ -130,8 +126,6 @@ namespace UnityEngine
             if (activeInHierarchy != was) Engine.ActiveChanged(this, !was);
         }
 
-        public static GameObject Find(string name) { return Engine.AllObjects().FirstOrDefault(g => g.name == name && g.activeInHierarchy); }
-
         public static GameObject FindGameObjectWithTag(string tag) { return Engine.AllObjects().FirstOrDefault(g => g.tag == tag && g.activeInHierarchy); }
     }
 
@@ -143,7 +137,6 @@ namespace UnityEngine
 
         public GameObject gameObject { get { return owner; } }
         public Transform transform { get { return owner.transform; } }
-        public string tag { get { return owner.tag; } set { owner.tag = value; } }
         public Component GetComponent(Type type) { return owner.GetComponent(type); }
         public T GetComponent<T>() { return owner.GetComponent<T>(); }
         public T[] GetComponents<T>() { return owner.GetComponents<T>(); }
@@ -176,8 +169,6 @@ namespace UnityEngine
         public Coroutine StartCoroutine(IEnumerator routine) { return Engine.StartCoroutine(this, routine); }
 
         public void StopCoroutine(Coroutine routine) { if (routine != null) routine.done = true; }
-
-        public void StopCoroutine(IEnumerator routine) { Engine.coroutines.Where(c => c.routine == routine).ToList().ForEach(c => c.done = true); }
 
         public void StopAllCoroutines() { Engine.StopCoroutines(this); }
 
