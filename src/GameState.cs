@@ -1,12 +1,13 @@
 /*
  * The level itself: on entry it makes the level's item pool and starts LevelCo, which opens the
- * door, plays the working music, makes the tools usable and starts the clock, then serves customer
- * after customer. Each customer brings one item whose gestures the player draws from the action
- * bar; a miss costs one durability. All gestures done with durability left repair the item, and
- * durability 0 damages it; either way the price is settled in coins and recorded for ResultState,
- * the bill, the collection, the newspaper and the relationships. Tools act through Modifier on the
- * item in work. The clock runs down in Tick, so it stops whenever GameManager is paused (an open
- * panel or a tutorial); when it runs out, EndLevelCo closes the shop and switches to ResultState.
+ * door, plays the working music and starts the clock, then serves customer after customer. Each
+ * customer brings one item whose gestures the player draws from the action bar; a miss costs one
+ * durability. All gestures done with durability left repair the item, and durability 0 damages
+ * it; either way the price is settled in coins and recorded for ResultState, the bill, the
+ * collection, the newspaper and the relationships. Tools are usable only while an item is in work
+ * and act on it through Modifier. The clock runs down in Tick, so it stops whenever GameManager
+ * is paused (an open panel or a tutorial); when it runs out, EndLevelCo closes the shop and
+ * switches to ResultState.
  */
 using System.Collections;
 using System.Collections.Generic;
@@ -34,7 +35,6 @@ public class GameState : AState
     private int currentGestureIndex;
     private int currentDurability;
     private bool hasFailed;
-    private bool itemRepaired;
     /// <summary>
     /// True from the item's arrival until it is repaired or damaged: only then do gestures and
     /// tools act on it.
@@ -109,7 +109,6 @@ public class GameState : AState
         yield return MonoSingleton<DoorView>.Instance.DoorOpenCo();
 
         MonoSingleton<AudioManager>.Instance.SwitchBackgroundMusic(BGMType.Working_bgm);
-        ToolManager.EnableToolUsage();
         MonoSingleton<ClockView>.Instance.SetPercentage(timeLeft, totalTime);
         isPlaying = true;
         // GameState is on top by now, so the coin HUD shows the level goal.
@@ -156,29 +155,14 @@ public class GameState : AState
 
         MonoSingleton<GestureManager>.Instance.SetActiveGesture(currentGestures[0]);
         MonoSingleton<EventManager>.Instance.StartReceiveEvent();
+        ToolManager.EnableToolUsage();
         itemInWork = true;
 
         yield return PlayTutorialsCo(RefTutorial.TriggerCondition.POST_ITEM);
 
         while (itemInWork) yield return null;
 
-        // FinishItem has settled it; show the result, then the item returns and the customer leaves.
-        bool perfect = itemRepaired && !hasFailed;
-        Vector3 effectPos = MonoSingleton<ItemView>.Instance.landPos.position;
-        if (itemRepaired)
-        {
-            MonoSingleton<ItemView>.Instance.SetItemRepaired();
-            EffectManager.PlayEffect(perfect ? EffectType.Score_Perfect : EffectType.Score_Good, effectPos);
-            MonoSingleton<AudioManager>.Instance.PlaySoundEffect(perfect ? SFXType.Object_perfect : SFXType.Object_fixed);
-        }
-        else
-        {
-            MonoSingleton<ItemView>.Instance.SetItemDamaged();
-            EffectManager.PlayEffect(EffectType.Score_Broken, effectPos);
-            MonoSingleton<AudioManager>.Instance.PlaySoundEffect(SFXType.Object_break);
-        }
-        UIManager.RefreshHud<CoinHud>(true);
-
+        // FinishItem has settled it and shown the result; the item returns and the customer leaves.
         yield return MonoSingleton<ActionBarView>.Instance.ClearActionDisplayWithAnimCo();
         UIManager.HideHUD<ItemStatusHUD>();
         yield return MonoSingleton<ItemView>.Instance.PlayItemReturnAnimationCo();
@@ -303,17 +287,17 @@ public class GameState : AState
     }
 
     /// <summary>
-    /// Settles the item: a repair pays its price times the income modifier (and the customer's
-    /// goodMult when GOOD), damage costs its price times the loss modifier (and badMult when BAD),
-    /// even below zero coins. The relationship is read before this result is counted, as the
-    /// item status HUD showed it.
+    /// Settles the item and shows its result: a repair pays its price times the income modifier
+    /// (and the customer's goodMult when GOOD), damage costs its price times the loss modifier (and
+    /// badMult when BAD), even below zero coins. The relationship is read before this result is
+    /// counted, as the item status HUD showed it.
     /// </summary>
     private void FinishItem(bool repaired)
     {
         itemInWork = false;
-        itemRepaired = repaired;
         MonoSingleton<EventManager>.Instance.EndReceiveEvent();
         MonoSingleton<GestureManager>.Instance.ClearActiveGesture();
+        ToolManager.DisableToolUsage();
 
         PlayerData playerData = MonoSingleton<PlayerData>.Instance;
         string itemId = currentItem.GetId();
@@ -346,6 +330,22 @@ public class GameState : AState
 
         playerData.AddCurrentItemRecord(currentLevel.levelIndex, itemId, repaired, perfect, price);
         Debug.Log("item " + itemId + (repaired ? " repaired" : " damaged") + (perfect ? " perfect" : "") + " price " + price);
+
+        // The result shows at once, whoever settled the item (strokes, a tool or a tutorial step).
+        Vector3 effectPos = MonoSingleton<ItemView>.Instance.landPos.position;
+        if (repaired)
+        {
+            MonoSingleton<ItemView>.Instance.SetItemRepaired();
+            EffectManager.PlayEffect(perfect ? EffectType.Score_Perfect : EffectType.Score_Good, effectPos);
+            MonoSingleton<AudioManager>.Instance.PlaySoundEffect(perfect ? SFXType.Object_perfect : SFXType.Object_fixed);
+        }
+        else
+        {
+            MonoSingleton<ItemView>.Instance.SetItemDamaged();
+            EffectManager.PlayEffect(EffectType.Score_Broken, effectPos);
+            MonoSingleton<AudioManager>.Instance.PlaySoundEffect(SFXType.Object_break);
+        }
+        UIManager.RefreshHud<CoinHud>(true);
     }
     #endregion
 

@@ -1,9 +1,11 @@
 /*
  * Saves objects as JSON files under Application.persistentDataPath and loads them back. Load gives
- * null when the file does not exist and throws when its text is not valid for the type.
+ * null when the file does not exist and throws when its text is not valid for the type or lacks
+ * one of the type's fields (a null value counts as there).
  */
 using System.IO;
 using Newtonsoft.Json;
+using Newtonsoft.Json.Serialization;
 using UnityEngine;
 
 public static class JsonUtil
@@ -21,7 +23,12 @@ public static class JsonUtil
         {
             return null;
         }
-        return JsonConvert.DeserializeObject<T>(File.ReadAllText(path));
+        DefaultContractResolver resolver = new DefaultContractResolver();
+        foreach (JsonProperty property in ((JsonObjectContract)resolver.ResolveContract(typeof(T))).Properties)
+        {
+            property.Required = Required.AllowNull;
+        }
+        return JsonConvert.DeserializeObject<T>(File.ReadAllText(path), new JsonSerializerSettings { ContractResolver = resolver });
     }
 
     public static void Delete(string fileName)

@@ -32,10 +32,15 @@ public class LoadoutState : AState
         MonoSingleton<AchievementWallView>.Instance.SetInteractable(true);
         MonoSingleton<MailBoxView>.Instance.SetInteractable(true);
 
-        // In the tutorial chapter the shop opens only through an ACTIVATE_SHOP_BTN step.
+        // In the tutorial chapter the shop opens only through an ACTIVATE_SHOP_BTN step; a continued
+        // game comes here with the button still on from the start.
         if (!currentChapter.isTutorial)
         {
             UIManager.ActivateButton(ButtonType.Shop);
+        }
+        else
+        {
+            UIManager.DeactiveateButton(ButtonType.Shop);
         }
 
         UIManager.RefreshHud<CoinHud>(false);

@@ -281,11 +281,11 @@ public class ResultState : AState
         if (!MonoSingleton<PlayerData>.Instance.IsEndingCompleted(matchedEnding.GetId()))
         {
             MonoSingleton<PlayerData>.Instance.AddCompleteEnding(matchedEnding.GetId());
-            MonoSingleton<GameManager>.Instance.SwitchState<MenuState>(matchedEnding);
             if (!currentChapter.isTutorial)
             {
                 AchievementManager.TryUnlockAchievement(RefAchievement.Set.COLLECT_ALL_ENDING_OF_CHAPTER, 1, currentChapter.GetId());
             }
+            MonoSingleton<GameManager>.Instance.SwitchState<MenuState>(matchedEnding);
         }
         else
         {
@@ -405,12 +405,12 @@ public class ResultState : AState
         if(!MonoSingleton<PlayerData>.Instance.IsEndingCompleted(failEnding.GetId()))
         {
             MonoSingleton<PlayerData>.Instance.AddCompleteEnding(failEnding.GetId());
-            MonoSingleton<GameManager>.Instance.SwitchState<MenuState>(failEnding);
             // 加成決定為，正常解鎖完任何關卡後就計算，不論是否完成該章的所有關卡
             if (!currentChapter.isTutorial)
             {
                 AchievementManager.TryUnlockAchievement(RefAchievement.Set.COLLECT_ALL_ENDING_OF_CHAPTER, 1, currentChapter.GetId());
             }
+            MonoSingleton<GameManager>.Instance.SwitchState<MenuState>(failEnding);
         }
         else
         {

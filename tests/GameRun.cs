@@ -22,12 +22,13 @@ public sealed class GameRun : IDisposable
         return this;
     }
 
-    /// <summary>A save as the game writes one, every list empty but for the given fields (JSON,
+    /// <summary>A save as the game writes one, every field empty but for the given fields (JSON,
     /// e.g. "currentChapterRefId: 'chapter1'"); the intro seen.</summary>
     public GameRun Save(string fields)
     {
-        JObject save = JObject.Parse("{completedEndingList: [], completedChapterList: [], completedAchievementList: [], completedStoryList: [], " +
-            "achievementCounterList: [], itemDamagedRecord: [], itemRepairedRecord: [], currentEquippedTools: [], currentToolInventory: [], " +
+        JObject save = JObject.Parse("{playerName: null, playerRankPoint: 0, completedEndingList: [], completedChapterList: [], completedAchievementList: [], " +
+            "completedStoryList: [], achievementCounterList: [], itemDamagedRecord: [], itemRepairedRecord: [], currentChapterRefId: '', currentCoin: 0, " +
+            "currentLevel: 0, currentAdWatched: 0, currentStoryRefId: '', currentEquippedTools: [], currentToolInventory: [], " +
             "currenGameRecord: [], currentItemRecord: [], currentToolUseCount: []}");
         save.Merge(JObject.Parse("{" + fields + "}"));
         File.WriteAllText(Path.Combine(NoIntro().saveFolder, "savedGame.txt"), save.ToString());

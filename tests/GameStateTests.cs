@@ -65,7 +65,8 @@ public class GameStateTests
     public void TheHammerForcesARepairOrADamageAndWhenNoneIsLeftShowsItsPopup()
     {
         using var run = Continue(tool: "ToolHammer");
-        var screens = GameRun.Screens(Play(run, Tool, "screen", "wait 2", "screen", Tool, "screen"));
+        // used on the item in work; pressed again, with none left, on the next customer's item
+        var screens = GameRun.Screens(Play(run, Tool, "screen", "wait 2", "screen", "wait 3", "click DialoguePanel SKIP", "wait 2", Tool, "screen"));
         Assert.Contains(" Hammer", screens[0]);
         Assert.Contains("qty: 0", screens[0]);
         bool repaired = screens[0].Contains("c1Letter_repaired");
@@ -90,13 +91,17 @@ public class GameStateTests
     }
 
     [Fact]
-    public void TheTapeAddsDurabilityToTheItemInWork()
+    public void TheTapeAddsDurabilityToTheItemInWorkOnly()
     {
         using var run = Continue(tool: "ToolTape");
-        var screens = GameRun.Screens(Play(run, Wrong, "screen", Tool, "screen"));
-        Assert.Contains("shieldText: 1", screens[0]);
-        Assert.Contains("shieldText: 2", screens[1]);
-        Assert.Contains("Peel_tape", screens[1]);
+        // pressed while the customer speaks, before the item: not used, nor kept for the item
+        string[] commands = ToItem.Take(6).Append(Tool).Concat(ToItem.Skip(6)).Concat(new[] { "screen", Wrong, "screen", Tool, "screen" }).ToArray();
+        var screens = GameRun.Screens(run.Play(commands));
+        Assert.Contains("qty: 1", screens[0]);
+        Assert.Contains("shieldText: 2", screens[0]);
+        Assert.Contains("shieldText: 1", screens[1]);
+        Assert.Contains("shieldText: 2", screens[2]);
+        Assert.Contains("Peel_tape", screens[2]);
     }
 
     [Fact]

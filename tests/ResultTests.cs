@@ -9,9 +9,10 @@ using Xunit;
 public class ResultTests
 {
     /// <summary>A save of chapter 1 at a level, the intro seen.</summary>
-    static GameRun Saved(int level, int coins, string story = "", string records = "")
+    static GameRun Saved(int level, int coins, string story = "", string records = "", string counters = "")
     {
-        var run = new GameRun().Save($"currentChapterRefId: 'chapter1', currentCoin: {coins}, currentLevel: {level}, currentStoryRefId: '{story}', currentItemRecord: [{records}]");
+        var run = new GameRun().Save($"currentChapterRefId: 'chapter1', currentCoin: {coins}, currentLevel: {level}, currentStoryRefId: '{story}', " +
+            $"currentItemRecord: [{records}], achievementCounterList: [{counters}]");
         return run;
     }
 
@@ -64,7 +65,7 @@ public class ResultTests
     public void FinishPlaysTheMatchedEndingScoresAndUnlocksChapter2()
     {
         // The radio, the main story's first item, damaged on day 2: the NOT_EQUAL ending.
-        using var run = Saved(3, 100, "storyC1Main", "'2@[{itemRefId:\\'c1Radio\\',price:20}]'");
+        using var run = Saved(3, 100, "storyC1Main", "'2@[{itemRefId:\\'c1Radio\\',price:20}]'", "'COLLECT_ALL_ENDING_OF_CHAPTER#chapter1:4'");
         using var game = new Session(run);
         Open(game);
         Assert.Contains("title: 第3/3天账单", UntilBill(game));
@@ -82,6 +83,8 @@ public class ResultTests
         string menu = game.Screen("click GameOverPanel CONTINUE", "wait 3");
         Assert.Contains("desc: 解锁结局：悬案", menu);
         Assert.Contains("view JournalBookView", menu);
+        // the fifth ending's achievement, saved as the menu shows
+        Assert.Contains("\"achAllEndingC1\"", SavedText(run));
         string journal = game.Screen("click ObjectUnlockPanel CLOSE", "wait 1", "tap JournalBook", "wait 1");
         string chapter2 = journal.Substring(journal.IndexOf("第二章"), journal.IndexOf("第三章") - journal.IndexOf("第二章"));
         Assert.DoesNotContain("lockedOverlay", chapter2);
@@ -94,7 +97,7 @@ public class ResultTests
     [Fact]
     public void FailPlaysTheFailEndingThenTheMenu()
     {
-        using var run = Saved(1, 10);
+        using var run = Saved(1, 10, counters: "'COLLECT_ALL_ENDING_OF_CHAPTER#chapter1:4'");
         using var game = new Session(run);
         Open(game);
         Assert.Contains("entryName: 剩余金币\n  entryValue: -10", UntilBill(game));
@@ -107,6 +110,10 @@ public class ResultTests
         string menu = game.Screen("click GameOverPanel CONTINUE", "wait 3");
         Assert.Contains("desc: 解锁结局：破产", menu);
         Assert.Contains("view JournalBookView", menu);
+        // the fifth ending's achievement, and the rank it reaches, saved as the menu shows
+        string saved = SavedText(run);
+        Assert.Contains("\"achAllEndingC1\"", saved);
+        Assert.Contains("\"achRank2\"", saved);
         Assert.Contains("Achievement Unlock: FAIL_ANY_CHAPTER", game.End());
     }
 

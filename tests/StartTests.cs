@@ -78,6 +78,9 @@ public class StartTests
         Assert.DoesNotContain("panel StartPanel", after);
         Assert.DoesNotContain("view JournalBookView", after);
         Assert.Contains("hud ToolHUD", after);
+        // a tutorial chapter's shop stays off until its ACTIVATE_SHOP_BTN step
+        run.Save("currentChapterRefId: 'tutorial', currentLevel: 1, currentStoryRefId: 'storyTutorial'");
+        Assert.Contains("[Shop] Shop (disabled)", run.Play(Ready, "click StartPanel CONTINUE", "wait 1", "screen"));
     }
 
     [Fact]
@@ -93,12 +96,14 @@ public class StartTests
         Assert.DoesNotContain("cancelBtn", popup);
     }
 
-    [Fact]
-    public void ACorruptSaveIsDeletedAndANewGameStarts()
+    [Theory]
+    [InlineData("{ not json")]
+    [InlineData("{\"currentChapterRefId\":\"chapter1\",\"currentCoin\":30}")]
+    public void ACorruptSaveIsDeletedAndANewGameStarts(string text)
     {
         using var run = new GameRun();
         Directory.CreateDirectory(run.saveFolder);
-        File.WriteAllText(Path.Combine(run.saveFolder, "savedGame.txt"), "{ not json");
+        File.WriteAllText(Path.Combine(run.saveFolder, "savedGame.txt"), text);
         string screen = run.Play(Ready, "screen");
         Assert.Contains("[StartPanel/continueBtn] CONTINUE (disabled)", screen);
         Assert.Contains("\"currentCoin\": 0", File.ReadAllText(Path.Combine(run.saveFolder, "savedGame.txt")));

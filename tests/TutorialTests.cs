@@ -103,9 +103,10 @@ public class TutorialTests
     [Fact]
     public void LevelStepsRepairDamageUseTheToolWaitAndEndTheDay()
     {
-        // REPAIR_ITEM: the lamp is repaired for its price; END_GAME_STATE: the clock runs out, the bill opens
+        // REPAIR_ITEM: the lamp is repaired for its price, shown at once; END_GAME_STATE: the clock runs out, the bill opens
         Assert.Contains("entryName: 台灯\n  entryValue: +20", Shown("1,8"));
         Assert.Contains("fill: 9", Shown("1,7"));
+        Assert.Contains("coinBase: 40", Shown("1,7"));
         Assert.Contains("fill: 0%", After("1,7"));
         // DAMAGE_ITEM: the cup loses all its durability and costs its price
         Assert.Contains("shieldText: 0", After("2,8"));
