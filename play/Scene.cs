@@ -37,11 +37,11 @@ public partial class Host
     };
 
     /// <summary>The parts of each prefab: "path:kinds", kinds T text, I image, M image with its art,
-    /// B button, U UIObject, C CanvasGroup, S sprite renderer; "." is the prefab's root.</summary>
+    /// B button, U UIObject, C CanvasGroup, S sprite renderer, H hidden; "." is the prefab's root.</summary>
     static readonly Dictionary<string, string> prefabParts = new Dictionary<string, string>
     {
         { "AchievementPanel.achivObjAsset", ".:U achvTitle:T achvDesc:T achvPerText:T achvIcon:I achvPerImg:I" },
-        { "ActionBarView.monitorObj", ".:U colorIcon:I actionIcon:I special:G special/NONE:G special/FLIPX:G special/FLIPY:G special/FLIPXY:G" },
+        { "ActionBarView.monitorObj", ".:U colorIcon:I actionIcon:I special:G special/NONE:MH special/FLIPX:MH special/FLIPY:MH special/FLIPXY:MH" },
         { "BillPanel.billObj", ".:UC entryName:T entryValue:T" },
         { "ChapterSelectPanel.chapterSelectObj", ".:U button:B chapterName:T progressBtn:B progressTxt:T progressTitle:T lockedOverlay:M lockedOverlay/lockOverlayText:T chapterImg:I chapterImgBg:I completeMark:M" },
         { "ChapterSelectPanel.chapterProgressObj", ".:U" },
@@ -74,6 +74,7 @@ public partial class Host
                 Type type = kind switch { 'T' => typeof(TextMeshProUGUI), 'I' or 'M' => typeof(Image), 'B' => typeof(Button), 'U' => typeof(UIObject), 'C' => typeof(CanvasGroup), 'S' => typeof(SpriteRenderer), _ => null };
                 if (type != null && go.GetComponent(type) == null) go.AddComponent(type);
                 if (kind == 'M') go.GetComponent<Image>().sprite = new Sprite(go.name);
+                if (kind == 'H') go.SetActive(false);
             }
         }
         foreach (Button button in root.GetComponentsInChildren<Button>(true)) Label(button, "");
@@ -114,6 +115,7 @@ public partial class Host
         var gameOver = Find<GameOverPanel>();
         Overlay(gameOver, "winBanner", "winTitle");
         Overlay(gameOver, "failBanner", "failTitle");
+        foreach (Image title in new[] { gameOver.winTitle, gameOver.failTitle }) title.sprite = new Sprite(title.name);
         var ending = Find<EndingProgressPanel>();
         ending.descPanelObj = Overlay(ending, "descPanelObj", "descTitle", "descContent", "descImg");
         var audio = Find<AudioManager>();

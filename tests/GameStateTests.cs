@@ -4,6 +4,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Text.RegularExpressions;
 using Xunit;
 
 public class GameStateTests
@@ -41,6 +42,8 @@ public class GameStateTests
         Assert.Contains("goalBase: 20", item);
         string[] draws = GameRun.Shown(item);
         Assert.Equal(2, draws.Length);
+        // each gesture shows the one marker of its special value
+        Assert.Equal(2, Regex.Matches(item, @"(NONE|FLIPX|FLIPY|FLIPXY): <\1>").Count);
 
         string done = game.Screen(draws);
         Assert.Contains("model: <ItemSprite/c1Letter_repaired.png>", done);

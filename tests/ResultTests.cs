@@ -73,6 +73,7 @@ public class ResultTests
         string banner = game.Screen("click CutscenePanel CLOSE", "wait 2");
         Assert.Contains("[GameOverPanel/continueBtn] CONTINUE (disabled)", banner);
         Assert.Contains("Victory", banner);
+        Assert.Contains("winTitle: <winTitle>", banner);
         string score = game.Screen("click GameOverPanel SKIP", "wait 8");
         Assert.Contains("ratingText: B", score);
         Assert.Contains("progressionText: 100%", score);
@@ -103,6 +104,7 @@ public class ResultTests
         string banner = game.Screen("click CutscenePanel CLOSE", "wait 2");
         Assert.Contains("Gameover_1", banner);
         Assert.DoesNotContain("Victory", banner);
+        Assert.Contains("failTitle: <failTitle>", banner);
         Assert.Contains("ratingText: D", game.Screen("click GameOverPanel SKIP", "wait 8"));
         string menu = game.Screen("click GameOverPanel CONTINUE", "wait 3");
         Assert.Contains("desc: 解锁结局：破产", menu);

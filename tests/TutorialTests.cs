@@ -151,7 +151,7 @@ public class TutorialTests
             .Concat(new[] { "wait 3", "screen", Down, "wait 1", "screen", Across, "wait 1", "screen" }));
         // the item's other gesture neither ends the step nor reaches the level
         Assert.Contains("tutorial gesture 1-0", s[1]);
-        Assert.Contains("actionIcon: <GestureSprite/1-0.png>\n  actionIcon: <GestureSprite/1-1.png>", s[1]);
+        Assert.Contains("actionIcon: <GestureSprite/1-0.png>\n  NONE: <NONE>\n  actionIcon: <GestureSprite/1-1.png>", s[1]);
         Assert.Contains("shieldText: 2", s[1]);
         Assert.DoesNotContain("tutorial gesture", s[2]);
         Assert.Contains("tutorial dialogue down, mask on coinHud", s[2]);
