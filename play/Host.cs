@@ -176,7 +176,7 @@ public partial class Host
             return;
         }
         EventSystem.current.pointerOverUI = false;
-        if (Masked(null)) return;
+        if (Covered(null)) return;
         Engine.Tap(view.gameObject);
     }
 
@@ -199,6 +199,7 @@ public partial class Host
         }
         if (option >= 0 && t != null && t.GetComponent<TMP_Dropdown>() is TMP_Dropdown dropdown && dropdowns.ContainsKey(dropdown))
         {
+            if (Covered(dropdown)) return;
             dropdown.value = option;
             dropdowns[dropdown]();
             return;
@@ -210,7 +211,7 @@ public partial class Host
 
     void PressButton(Button button)
     {
-        if (Masked(button)) return;
+        if (Covered(button)) return;
         if (!button.interactable) output.WriteLine("button " + button.name + " is disabled");
         else button.onClick.Invoke();
     }
@@ -218,19 +219,26 @@ public partial class Host
     void Draw(IEnumerable<string> points)
     {
         var stroke = points.Select(p => p.Split(',')).Select(p => new Vector2(float.Parse(p[0]), float.Parse(p[1]))).ToList();
-        if (Masked(null)) return;
+        if (Covered(null)) return;
         // While the tutorial's gesture helper is up, its own pad takes the stroke.
         DrawDetector tutorialPad = Find<TutorialGestureHelper>().detector;
         (tutorialPad.isActiveAndEnabled ? tutorialPad : Find<GestureManager>().detector).AddStroke(stroke);
     }
 
-    /// <summary>While a tutorial click or dialogue helper is up, its overlay takes every tap, press and stroke but its own button's.</summary>
-    bool Masked(Button button)
+    /// <summary>Whether something covers what the player presses (a button or dropdown; null for a tap or
+    /// stroke), printing what: a tutorial click or dialogue helper's overlay covers all but its own button,
+    /// the panel opened last (UIManager's list of open panels) all outside it, and an active image named
+    /// locked... drawn after a button (a later sibling) that button.</summary>
+    bool Covered(Component target)
     {
-        if (button != null && button.GetComponentInParent<TutorialHelper>() != null) return false;
-        if (!sceneRoot.GetComponentsInChildren<TutorialHelper>().Any(h => !(h is TutorialGestureHelper) && h.transform.Find("container").gameObject.activeSelf)) return false;
-        output.WriteLine("the tutorial's overlay is up");
-        return true;
+        if (target != null && target.GetComponentInParent<TutorialHelper>() != null) return false;
+        var open = (List<UIPanel>)typeof(UIManager).GetField("opendedPanels", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+        string cover = null;
+        if (sceneRoot.GetComponentsInChildren<TutorialHelper>().Any(h => !(h is TutorialGestureHelper) && h.transform.Find("container").gameObject.activeSelf)) cover = "the tutorial's overlay is up";
+        else if (open.Count > 0 && target?.GetComponentInParent<UIPanel>() != open.Last()) cover = "the " + open.Last().GetType().Name + " is in the way";
+        else if (target != null && target.transform.parent.Cast<Transform>().SkipWhile(c => c != target.transform).Any(c => c.name.StartsWith("locked") && c.gameObject.activeSelf && c.GetComponent<Image>())) cover = target.name + " is locked";
+        if (cover != null) output.WriteLine(cover);
+        return cover != null;
     }
     #endregion
 

@@ -37,18 +37,19 @@ public partial class Host
     };
 
     /// <summary>The parts of each prefab: "path:kinds", kinds T text, I image, M image with its art,
-    /// B button, U UIObject, C CanvasGroup, S sprite renderer, H hidden; "." is the prefab's root.</summary>
+    /// B button, U UIObject, C CanvasGroup, S sprite renderer, H hidden; "." is the prefab's root; a
+    /// later part is drawn over an earlier one.</summary>
     static readonly Dictionary<string, string> prefabParts = new Dictionary<string, string>
     {
         { "AchievementPanel.achivObjAsset", ".:U achvTitle:T achvDesc:T achvPerText:T achvIcon:I achvPerImg:I" },
         { "ActionBarView.monitorObj", ".:U colorIcon:I actionIcon:I special:G special/NONE:MH special/FLIPX:MH special/FLIPY:MH special/FLIPXY:MH" },
         { "BillPanel.billObj", ".:UC entryName:T entryValue:T" },
-        { "ChapterSelectPanel.chapterSelectObj", ".:U button:B chapterName:T progressBtn:B progressTxt:T progressTitle:T lockedOverlay:M lockedOverlay/lockOverlayText:T chapterImg:I chapterImgBg:I completeMark:M" },
+        { "ChapterSelectPanel.chapterSelectObj", ".:U button:B chapterName:T progressTxt:T progressTitle:T lockedOverlay:M lockedOverlay/lockOverlayText:T progressBtn:B chapterImg:I chapterImgBg:I completeMark:M" },
         { "ChapterSelectPanel.chapterProgressObj", ".:U" },
         { "CollectionPanel.itemObject", ".:BI img:I block:M" },
         { "EndingProgressPanel.progressObj", ".:UB endingIcon:I" },
         { "NewsPaperPanel.newsObj", ".:UI header:T content:T flavorBg:I flavorBg/flavor:T" },
-        { "ShopPanel.itemObject", ".:U price:T img:I desc:T name:T buy:B equipe:B unequipe:B qty:T lockedBg:I lockedBg/locked:T" },
+        { "ShopPanel.itemObject", ".:U price:T img:I desc:T name:T buy:B equipe:B unequipe:B qty:T lockedBg:IH lockedBg/locked:T" },
         { "ToolHUD.panelObj", ".:UB icon:I qty:T" },
     };
 

@@ -12,8 +12,8 @@ public class LoadoutTests
 
     /// <summary>From a new game, the journal's chapter at place through its intro, up to the
     /// level-start dialogue.</summary>
-    static string[] Chapter(int place) => new[] { "wait 2", "click StartPanel NEW", "wait 1", "click CutscenePanel SKIP", "click CutscenePanel CLOSE",
-        "tap JournalBook", "wait 1", "press ChapterSelectPanel/chapterSelectRoot/ChapterSelectPanel.chapterSelectObj#" + place + "/button",
+    static string[] Chapter(int place) => new[] { "wait 2", "click StartPanel NEW", "wait 1", "tap JournalBook", "wait 1",
+        "press ChapterSelectPanel/chapterSelectRoot/ChapterSelectPanel.chapterSelectObj#" + place + "/button",
         "click GeneralPopupPanel YES", "wait 1", "click CutscenePanel SKIP", "click CutscenePanel CLOSE", "wait 1" }
         .Concat(Enumerable.Repeat("click DialoguePanel SKIP", 4)).Append("wait 1").ToArray();
 
@@ -26,9 +26,10 @@ public class LoadoutTests
     /// <summary>Plays chapter1's first level room, then the commands; returns the screens printed.</summary>
     static string[] Room(params string[] commands) => Play(Chapter(1).Concat(Close).Concat(commands).ToArray());
 
-    static string[] Play(string[] commands)
+    /// <summary>Plays from a new game, the intro seen, with the save's fields if given; returns the screens printed.</summary>
+    static string[] Play(string[] commands, string save = null)
     {
-        using var run = new GameRun();
+        using var run = save == null ? new GameRun().NoIntro() : new GameRun().Save(save);
         return run.Play(commands).Replace("\r", "").Split("\ntime ");
     }
 
@@ -120,7 +121,7 @@ public class LoadoutTests
     public void ShopRulesCoinsAdLimitMaximumAndRankLock()
     {
         string[] s = Room(new[] { "press Shop", "wait 1", Item(0, "buy"), "screen", "click GeneralPopupPanel YES" }.Concat(Ad).Concat(Ad)
-            .Concat(new[] { "click ShopPanel AD", "screen", "click GeneralPopupPanel YES", Item(1, "buy"), Item(1, "buy"), Item(1, "buy"), Item(1, "buy"), "screen" }).ToArray());
+            .Concat(new[] { "click ShopPanel AD", "screen", "click GeneralPopupPanel YES", Item(3, "buy"), Item(1, "buy"), Item(1, "buy"), Item(1, "buy"), Item(1, "buy"), "screen" }).ToArray());
         Assert.Contains("content: 金币不够。", s[0]);
         Assert.Contains("coinBase: 10", s[0]);
         Assert.Equal(new[] { "需要等级：修理工", "需要等级：修理大师" }, All(s[0], "locked: (.*)"));
@@ -128,7 +129,8 @@ public class LoadoutTests
         Assert.Contains("content: 今天的广告已经看完了。", s[1]);
         Assert.DoesNotContain("confirmBtn", s[1]);
         Assert.Contains("coinBase: 50", s[1]);
-        // three tapes bought, the fourth refused at its maximum
+        // the dice, under its rank's lock, is not bought; three tapes are, the fourth refused at its maximum
+        Assert.Contains("buy is locked", s[2]);
         Assert.Contains("content: 这个工具已经买满了。", s[2]);
         Assert.Contains("coinBase: 20", s[2]);
         Assert.Contains("qty: 3", s[2]);
@@ -137,8 +139,9 @@ public class LoadoutTests
     [Fact]
     public void ShopRulesThreeEquippedAtMost()
     {
+        // 20 rank points earned before: rank 2, whose dice is the fourth tool a player can buy
         string[] s = Play(TutorialLevel2().Concat(new[] { "screen", "press Shop", "wait 1" }).Concat(Ad).Concat(Ad)
-            .Concat(new[] { Item(0, "buy"), Item(2, "buy"), Item(3, "buy"), Item(0, "equipe"), Item(2, "equipe"), Item(3, "equipe"), "screen" }).ToArray());
+            .Concat(new[] { Item(0, "buy"), Item(2, "buy"), Item(3, "buy"), Item(0, "equipe"), Item(2, "equipe"), Item(3, "equipe"), "screen" }).ToArray(), "playerRankPoint: 20");
         // the tutorial's steps opened the shop in level 2, bought the tape and equipped it
         Assert.Contains("[Shop] Shop (disabled)", s[0]);
         Assert.DoesNotContain("panelText: ", s[1]);

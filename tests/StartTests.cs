@@ -85,12 +85,15 @@ public class StartTests
     {
         using var run = new GameRun();
         run.NoIntro();
-        string screen = run.Play(Ready, "click StartPanel OPEN_ABT", "screen");
-        string popup = screen.Substring(screen.LastIndexOf("panel GeneralPopupPanel"));
+        string screen = run.Play(Ready, "click StartPanel OPEN_ABT", "screen", "click StartPanel NEW", "wait 1", "screen");
+        string popup = GameRun.Screens(screen)[0];
         Assert.Contains("我们的团队", popup);
         Assert.Contains("[GeneralPopupPanel/okBtn]", popup);
         Assert.DoesNotContain("confirmBtn", popup);
         Assert.DoesNotContain("cancelBtn", popup);
+        // the popup covers the StartPanel: its NEW is refused
+        Assert.Contains("the GeneralPopupPanel is in the way", screen);
+        Assert.Contains("panel StartPanel", GameRun.LastScreen(screen));
     }
 
     [Fact]
