@@ -1,7 +1,7 @@
 /*
  * The room between levels: on entry it shows the level on the calendar, makes the door, mailbox,
- * achievement wall, calendar and clock interactable, activates the Shop button and refreshes the
- * coin and tool HUDs. Each level starts with the chapter's levelStartDialogue; in the tutorial
+ * achievement wall, calendar and clock interactable, activates the Shop button (in the tutorial
+ * chapter, switches it off) and refreshes the coin and tool HUDs. Each level starts with the chapter's levelStartDialogue; in the tutorial
  * chapter the level's LOAD_OUT_READY tutorials follow it, and their onCompletes are carried out
  * here. The mailbox opens the newspaper, the wall the achievement panel and the door starts
  * GameState; the three trigger handlers live only between Enter and Exit.

@@ -97,14 +97,13 @@ public class GameStateTests
     public void TheTapeAddsDurabilityToTheItemInWorkOnly()
     {
         using var run = Continue(tool: "ToolTape");
-        // pressed while the customer speaks, before the item: not used, nor kept for the item
-        string[] commands = ToItem.Take(6).Append(Tool).Concat(ToItem.Skip(6)).Concat(new[] { "screen", Wrong, "screen", Tool, "screen" }).ToArray();
-        var screens = GameRun.Screens(run.Play(commands));
+        // pressed between the first item, damaged, and the next: not used, nor kept for the next item
+        var screens = GameRun.Screens(Play(run, Wrong, Wrong, "wait 1", Tool, "screen", "wait 3", "click DialoguePanel SKIP", "wait 2", "screen", Wrong, "screen", Tool, "screen"));
         Assert.Contains("qty: 1", screens[0]);
-        Assert.Contains("shieldText: 2", screens[0]);
-        Assert.Contains("shieldText: 1", screens[1]);
-        Assert.Contains("shieldText: 2", screens[2]);
-        Assert.Contains("Peel_tape", screens[2]);
+        Assert.Contains("shieldText: 2", screens[1]);
+        Assert.Contains("shieldText: 1", screens[2]);
+        Assert.Contains("shieldText: 2", screens[3]);
+        Assert.Contains("Peel_tape", screens[3]);
     }
 
     [Fact]
