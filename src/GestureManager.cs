@@ -168,9 +168,10 @@ public class GestureManager : MonoSingleton<GestureManager>
 
     public void SetActiveGesture(GestureData gestureData)
     {
-        // Throws if the gesture had no pattern loaded in InitCo. The flips act on the shared
-        // instantiated copy.
+        // Throws if the gesture had no pattern loaded in InitCo. The shared instantiated copy is
+        // reset first, so it is the stored shape mirrored as this gesture says, whatever came before.
         var pattern = pattern2dataMapping[gestureData.refGesture];
+        pattern.Reset();
 
         if(gestureData.special == SpecialGesture.FLIPX)
         {

@@ -1,10 +1,14 @@
 // GameState's jobs and the rules the level rests on, played from the game's start with typed
 // commands: a saved chapter 1 is continued, the door opened, and the first customer's item (the
-// story item, two difficulty-1 gestures) is worked on.
+// story item, two difficulty-1 gestures) is worked on. The gesture flips are tried in-process.
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
+using GestureRecognizer;
+using UnityEngine;
+using UnityEngine.AddressableAssets;
 using Xunit;
 
 public class GameStateTests
@@ -217,6 +221,26 @@ public class GameStateTests
         Assert.Contains("qty: 0", screens[1]);
         Assert.DoesNotContain("panel BillPanel", screens[2]);
         Assert.Contains("panel BillPanel", screens[3]);
+    }
+
+    [Fact]
+    public void AGestureFlippedAgainIsMirroredOnceAsItsMarkerSays()
+    {
+        var data = PartsTests.LoadGameData();
+        Addressables.Register("2-0", GesturePattern.FromText("2-0", File.ReadAllText(Path.Combine(Engine.AssetsPath, "Gesture", "2-0.txt"))), "Gesture");
+        var manager = new GameObject("GestureManager").AddComponent<GestureManager>();
+        CoroutineHandler.StartStaticCoroutine(manager.InitCo());
+        Engine.Run(1f);
+        manager.detector.OnRecognize.AddListener(manager.HandleGestureRecognized);
+        manager.StartDetecting();
+        // the V of 2-0 flipped in Y, on two items in a row: a Λ both times
+        for (int item = 0; item < 2; item++)
+        {
+            manager.SetActiveGesture(new GestureData(data.GetRefGestureById("2-0"), SpecialGesture.FLIPY));
+            manager.detector.AddStroke(new List<Vector2> { new Vector2(0, 0), new Vector2(50, 100), new Vector2(100, 0) });
+            Assert.Equal("2-0", manager.GetCurrentGesture(true));
+            manager.ClearActiveGesture();
+        }
     }
 
     [Fact]

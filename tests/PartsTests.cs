@@ -13,7 +13,8 @@ using Xunit;
 
 public class PartsTests
 {
-    static GameData LoadGameData()
+    /// <summary>A fresh engine with the game's tables loaded.</summary>
+    internal static GameData LoadGameData()
     {
         Engine.Reset();
         var data = new GameObject("GameData").AddComponent<GameData>();
