@@ -197,7 +197,7 @@ public partial class Host
             string[] part = step.Split('#');
             t = t?.Cast<Transform>().Where(c => c.name == part[0]).Skip(part.Length > 1 ? int.Parse(part[1]) : 0).FirstOrDefault();
         }
-        if (option >= 0 && t != null && t.GetComponent<TMP_Dropdown>() is TMP_Dropdown dropdown && dropdowns.ContainsKey(dropdown))
+        if (option >= 0 && t != null && t.gameObject.activeInHierarchy && t.GetComponent<TMP_Dropdown>() is TMP_Dropdown dropdown && dropdowns.ContainsKey(dropdown))
         {
             if (Covered(dropdown)) return;
             dropdown.value = option;

@@ -131,8 +131,10 @@ public class MenuTests
     public void CollectionUnlocksRepairedItemsFiltersByChapterAndShowsTheCard()
     {
         using var run = Saved(repaired: new[] { "c1Teapot:3", "tutKey:1" }, damaged: new[] { "c1Teapot:1" });
-        string[] s = GameRun.Screens(run.Play(Menu.Concat(new[] { "tap Collection", "wait 1", "screen", "press CollectionPanel/filter 2", "screen",
-            "press CollectionPanel/content/CollectionPanel.itemObject#4", "screen", "click CollectionPanel CLOSE_DESC", "press CollectionPanel/filter 0", "screen" }).ToArray()));
+        string output = run.Play(Menu.Concat(new[] { "tap Collection", "wait 1", "screen", "press CollectionPanel/filter 2", "screen",
+            "press CollectionPanel/content/CollectionPanel.itemObject#4", "screen", "click CollectionPanel CLOSE_DESC", "press CollectionPanel/filter 0", "screen",
+            "click CollectionPanel CLOSE", "press CollectionPanel/filter 2" }).ToArray());
+        string[] s = GameRun.Screens(output);
         Assert.Equal(15, Count(s[0], Cell));
         Assert.Equal(13, Count(s[0], "(disabled)\n  block: <block>"));
         Assert.Contains("img: <ItemSprite/tutKey_repaired.png>", s[0]);
@@ -143,6 +145,8 @@ public class MenuTests
         Assert.Contains("descItemDamageCount: 损坏：1次", s[2]);
         Assert.DoesNotContain("descItemTitle", s[3]);
         Assert.Equal(15, Count(s[3], Cell));
+        // the closed panel's dropdown is refused as its buttons are
+        Assert.EndsWith("no button CollectionPanel/filter\n", output.Replace("\r", ""));
     }
 
     [Fact]
