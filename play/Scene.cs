@@ -117,6 +117,10 @@ public partial class Host
         Overlay(gameOver, "winBanner", "winTitle");
         Overlay(gameOver, "failBanner", "failTitle");
         foreach (Image title in new[] { gameOver.winTitle, gameOver.failTitle }) title.sprite = new Sprite(title.name);
+        // The results, CONTINUE with them, lie under panelRoot, which stays hidden during the banner.
+        gameOver.panelRoot = Overlay(gameOver, "panelRoot", "panelTitle", "ratingText", "repairPercentText", "progressionTitle", "progressionFill", "progressionText",
+            "durationTitle", "durationText", "repairCountTitle", "repairedCountText", "incomeTitle", "totalGainText", "coinLostTitle", "totalLostText").transform;
+        gameOver.continueBtn.transform.SetParent(gameOver.panelRoot, false);
         var ending = Find<EndingProgressPanel>();
         ending.descPanelObj = Overlay(ending, "descPanelObj", "descTitle", "descContent", "descImg");
         var audio = Find<AudioManager>();

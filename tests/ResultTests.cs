@@ -72,15 +72,18 @@ public class ResultTests
         Assert.Contains("干得好", game.Screen("click BillPanel CLOSE", "wait 1"));
         Assert.Contains("panel CutscenePanel", game.Screen("click DialoguePanel FORCE_CLOSE", "wait 1"));
         string banner = game.Screen("click CutscenePanel CLOSE", "wait 2");
-        Assert.Contains("[GameOverPanel/continueBtn] CONTINUE (disabled)", banner);
         Assert.Contains("Victory", banner);
         Assert.Contains("winTitle: <winTitle>", banner);
+        // the banner shows alone; the results and CONTINUE come after SKIP
+        Assert.DoesNotContain("结算", banner);
+        Assert.DoesNotContain("CONTINUE", banner);
         string score = game.Screen("click GameOverPanel SKIP", "wait 8");
+        Assert.Contains("panelTitle: 结算", score);
         Assert.Contains("ratingText: B", score);
         Assert.Contains("progressionText: 100%", score);
         Assert.Contains("repairPercentText: 0%", score);
         Assert.Contains("totalLostText: 20", score);
-        Assert.Contains("[GameOverPanel/continueBtn] CONTINUE\n", score);
+        Assert.Contains("[GameOverPanel/panelRoot/continueBtn] CONTINUE\n", score);
         string menu = game.Screen("click GameOverPanel CONTINUE", "wait 3");
         Assert.Contains("desc: 解锁结局：悬案", menu);
         Assert.Contains("view JournalBookView", menu);
@@ -181,10 +184,7 @@ public class ResultTests
     [Fact]
     public void TwoAchievementsOfOneSetUnlockInTurn()
     {
-        Engine.Reset();
-        var data = new GameObject("GameData").AddComponent<GameData>();
-        CoroutineHandler.StartStaticCoroutine(data.LoadDataCo(new LoadingOpration()));
-        Engine.Run(3f);
+        PartsTests.LoadGameData();
         var player = new GameObject("PlayerData").AddComponent<PlayerData>();
         new GameObject("AudioManager").AddComponent<AudioManager>();
         AchievementManager.Init();
