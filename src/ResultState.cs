@@ -185,8 +185,8 @@ public class ResultState : AState
         }
 
 
-        // The share of successful repairs, e.g. 3 successes and 1 failure give 0.75.
-        repairPerfectRate = successCount / (float)(successCount + failCount);
+        // The share of successful repairs, e.g. 3 successes and 1 failure give 0.75; no repair gives 0.
+        repairPerfectRate = successCount + failCount > 0 ? successCount / (float)(successCount + failCount) : 0f;
         rateType = UnlockManager.CalculateRateType(progressRate, repairPerfectRate);
         UIManager.OpenPanel<GameOverPanel>(onClosed, success, rateType, repairPerfectRate, progressRate, toolUsages, successCount + failCount, totalAdditionalCash, totalAdditionalCost); // GAME OVER PANEL
     }
@@ -256,8 +256,10 @@ public class ResultState : AState
             Debug.LogError("No Matched Ending");
         }
 
-        closed = false;
-        UIManager.OpenPanel<CutscenePanel>((System.Action)(() => { closed = true; }), 1f, matchedEnding.cutsceneRefId);
+        // With no matched ending there is no cutscene to play and no ending to record; the
+        // chapter still goes on to its score panel and the menu.
+        closed = matchedEnding == null;
+        if (!closed) UIManager.OpenPanel<CutscenePanel>((System.Action)(() => { closed = true; }), 1f, matchedEnding.cutsceneRefId);
         while (!closed) yield return null;
 
         // Cut-scene END
@@ -278,7 +280,7 @@ public class ResultState : AState
         // Only an ending completed for the first time is passed to MenuState, which then shows its
         // unlock panel; COLLECT_ALL_ENDING_OF_CHAPTER is also tried only in that case, and only
         // outside tutorials.
-        if (!MonoSingleton<PlayerData>.Instance.IsEndingCompleted(matchedEnding.GetId()))
+        if (matchedEnding != null && !MonoSingleton<PlayerData>.Instance.IsEndingCompleted(matchedEnding.GetId()))
         {
             MonoSingleton<PlayerData>.Instance.AddCompleteEnding(matchedEnding.GetId());
             if (!currentChapter.isTutorial)

@@ -286,9 +286,10 @@ public class ShopPanel : UIPanel, IUnityAdsListener
 
     public void OnUnityAdsDidFinish(string placementId, ShowResult showResult)
     {
-        // Sends the finish callback into the reward path with success set to true.
+        // Only the rewarded video watched to its end pays; a skip, a failure or another placement
+        // pays nothing.
         isAdReady = true;
-        OnAdsDidWatched(true);
+        OnAdsDidWatched(placementId == "rewardedVideo" && showResult == ShowResult.Finished);
     }
 
     public void OnUnityAdsDidStart(string placementId)

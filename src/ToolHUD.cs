@@ -74,6 +74,8 @@ public class ToolHUD : UIHud
 
     IEnumerator RefreshCo()
     {
+        // A refresh asked for while another runs waits for it, so only one builds slots at a time.
+        while (isRefreshing) yield return null;
         isRefreshing = true;
         List<string> currentEquippedToolList = MonoSingleton<PlayerData>.Instance.GetEquippedToolList();
         // With nothing equipped, all slot objects and placeholders are destroyed and the refresh
@@ -86,6 +88,7 @@ public class ToolHUD : UIHud
                 Destroy(child.gameObject);
             }
 
+            isRefreshing = false;
             yield break;
         }
 
@@ -121,7 +124,7 @@ public class ToolHUD : UIHud
                     toolSlot.toolQty = toolQty;
                     toolButton.onClick.AddListener(() =>
                     {
-                        ProcessClickToolBtn(toolData.GetId());
+                        ProcessClickToolBtn(toolSlot.toolData.GetId());
                     });
 
                     // The icon loads asynchronously and is filled in when the load completes,

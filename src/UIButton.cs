@@ -1,7 +1,7 @@
 /*
  * Forwards clicks on the attached Button to UIManager together with the button type set in the
- * inspector. It registers itself with UIManager on Awake and listens for clicks only while
- * enabled.
+ * inspector. It registers itself with UIManager on Awake, deregisters when destroyed, and listens
+ * for clicks only while enabled.
  */
 using UnityEngine;
 using UnityEngine.UI;
@@ -17,6 +17,11 @@ public class UIButton : MonoBehaviour
     {
         button = GetComponent<Button>();
         UIManager.RegisterButton(this);
+    }
+
+    void OnDestroy()
+    {
+        UIManager.DeRegisterButton(this);
     }
 
     void OnEnable()

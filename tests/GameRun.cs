@@ -14,6 +14,8 @@ using Xunit;
 public sealed class GameRun : IDisposable
 {
     public readonly string saveFolder = Path.Combine(Path.GetTempPath(), "profix-test-" + Guid.NewGuid().ToString("N"));
+    /// <summary>The Assets folder the game reads (PROFIX_ASSETS); the project's own when null.</summary>
+    public string assets;
 
     /// <summary>The first-launch intro was seen on an earlier start.</summary>
     public GameRun NoIntro()
@@ -45,6 +47,7 @@ public sealed class GameRun : IDisposable
             RedirectStandardError = true,
         };
         start.Environment["PROFIX_DATA"] = saveFolder;
+        if (assets != null) start.Environment["PROFIX_ASSETS"] = assets;
         return Process.Start(start);
     }
 

@@ -7,8 +7,10 @@ using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
 using GestureRecognizer;
+using TMPro;
 using UnityEngine;
 using UnityEngine.AddressableAssets;
+using UnityEngine.UI;
 using Xunit;
 
 public class GameStateTests
@@ -108,6 +110,42 @@ public class GameStateTests
         Assert.Contains("shieldText: 1", screens[2]);
         Assert.Contains("shieldText: 2", screens[3]);
         Assert.Contains("Peel_tape", screens[3]);
+    }
+
+    [Fact]
+    public void ATapeFromTheRewardDrawInTheHammersSlotIsTheToolUsed()
+    {
+        // Chapter 1 left for the menu with the hammer on the bar, then started again: the draw's tape
+        // takes the hammer's slot in place.
+        using var run = new GameRun().Save("completedEndingList: ['endingC1MainGood','endingC1MainBad','endingC1SideGood','endingC1SideBad','endingC1Fail'], " +
+            "currentChapterRefId: 'chapter1', currentCoin: 10, currentLevel: 1, currentStoryRefId: 'storyC1Main', currentEquippedTools: ['ToolHammer'], currentToolInventory: ['ToolHammer:1']");
+        string screen = GameRun.LastScreen(run.Play(ToItem.Take(4).Concat(new[] { "press Pause", "click PausePanel EXIT", "click GeneralPopupPanel YES", "wait 1",
+            "tap JournalBook", "wait 1", "press ChapterSelectPanel/chapterSelectRoot/ChapterSelectPanel.chapterSelectObj#1/button", "click GeneralPopupPanel YES", "wait 1",
+            "click CutscenePanel SKIP", "click CutscenePanel CLOSE", "wait 1" }).Concat(Enumerable.Repeat("click DialoguePanel SKIP", 4)).Concat(new[] { "wait 1",
+            "click RewardPanel CHEST_0", "click RewardPanel CHEST_1", "click RewardPanel CHEST_2", "wait 1", "click RewardPanel CLOSE", "wait 3",
+            "click DialoguePanel SKIP", "click DialoguePanel SKIP", "wait 1" }).Concat(ToItem.Skip(4)).Concat(new[] { Wrong, Tool, "screen" }).ToArray()));
+        Assert.Contains("shieldText: 2", screen);
+        Assert.Contains("Peel_tape", screen);
+    }
+
+    [Fact]
+    public void TwoRefreshesAtOnceBuildTheToolBarOnce()
+    {
+        PartsTests.LoadGameData();
+        var player = new GameObject("PlayerData").AddComponent<PlayerData>();
+        player.AddEquipeTool("ToolTape");
+        player.AddEquipeTool("ToolClock");
+        var slot = new GameObject("slot", typeof(Button), typeof(UIObject));
+        new GameObject("icon", typeof(Image)).transform.SetParent(slot.transform);
+        new GameObject("qty", typeof(TextMeshProUGUI)).transform.SetParent(slot.transform);
+        Addressables.Register("slot", slot);
+        var hud = new GameObject("ToolHUD").AddComponent<ToolHUD>();
+        hud.panelObj = new AssetReference("slot");
+        hud.Refresh();
+        hud.Refresh();
+        Engine.Run(1f);
+        // two tool slots and a placeholder
+        Assert.Equal(3, hud.content.Cast<Transform>().Count());
     }
 
     [Fact]

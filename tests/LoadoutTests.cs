@@ -2,6 +2,9 @@
 // ad, the mailbox, the achievement wall, pause and the door, and the shop's rules.
 using System.Linq;
 using System.Text.RegularExpressions;
+using UnityEngine;
+using UnityEngine.Advertisements;
+using UnityEngine.UI;
 using Xunit;
 
 public class LoadoutTests
@@ -66,6 +69,27 @@ public class LoadoutTests
         Assert.Contains("content: 看一段广告可以获得20金币，要看吗？", s[0]);
         Assert.Contains("content: 获得20金币！", s[1]);
         Assert.Contains("coinBase: 30", s[1]);
+    }
+
+    [Fact]
+    public void OnlyTheRewardedVideoWatchedToItsEndPays()
+    {
+        PartsTests.LoadGameData();
+        var player = new GameObject("PlayerData").AddComponent<PlayerData>();
+        new GameObject("ShopPanel").AddComponent<ShopPanel>().OnUnityAdsDidFinish("banner", ShowResult.Finished);
+        Assert.Equal(0, player.GetCurrentCoinAmount());
+        Assert.Equal(0, player.GetCurrentAdWatched());
+    }
+
+    [Fact]
+    public void AButtonMadeAgainWithItsSceneRegistersAgain()
+    {
+        Engine.Reset();
+        new GameObject("Shop", typeof(UIButton));
+        Engine.Reset(); // the scene is gone, then built again
+        var button = new GameObject("Shop", typeof(UIButton)).GetComponent<Button>();
+        UIManager.DeactiveateButton(ButtonType.None);
+        Assert.False(button.interactable);
     }
 
     [Fact]

@@ -99,6 +99,29 @@ public class ResultTests
     }
 
     [Fact]
+    public void NoMatchedEndingStillScoresAndReturnsToTheMenu()
+    {
+        // The side story's endings left out of a copy of the tables: none matches at the chapter's end.
+        using var run = Saved(3, 100, "c1Letter");
+        run.assets = Path.Combine(run.saveFolder, "Assets");
+        foreach (string file in Directory.GetFiles(Engine.AssetsPath, "*", SearchOption.AllDirectories))
+        {
+            string copy = Path.Combine(run.assets, Path.GetRelativePath(Engine.AssetsPath, file));
+            Directory.CreateDirectory(Path.GetDirectoryName(copy));
+            File.Copy(file, copy);
+        }
+        string endings = Path.Combine(run.assets, "Data", "RefEnding.csv");
+        File.WriteAllLines(endings, File.ReadAllLines(endings).Where(line => !line.Contains(",c1Letter,")));
+        using var game = new Session(run);
+        Open(game);
+        UntilBill(game);
+        Assert.Contains("干得好", game.Screen("click BillPanel CLOSE", "wait 1"));
+        Assert.Contains("panel GameOverPanel", game.Screen("click DialoguePanel FORCE_CLOSE", "wait 2"));
+        Assert.Contains("view JournalBookView", game.Screen("click GameOverPanel SKIP", "wait 8", "click GameOverPanel CONTINUE", "wait 3"));
+        Assert.Contains("No Matched Ending", game.End());
+    }
+
+    [Fact]
     public void FailPlaysTheFailEndingThenTheMenu()
     {
         using var run = Saved(1, 10, counters: "'COLLECT_ALL_ENDING_OF_CHAPTER#chapter1:4'");
