@@ -47,6 +47,8 @@ public class ClockView : BaseView<ClockView>
 
     void PlayIncreaseAnim(float amount)
     {
+        // A hide still pending from an earlier gain must not hide this one.
+        CancelInvoke("HideWithDelay");
         diffText.enabled = true;
         // The gain is rounded up, so 2.1 shows as "+ 3" followed by localized text.
         diffText.text = ("+ " + Mathf.CeilToInt(amount) + LocalizationManager.GetLocalizedText("general10008"));

@@ -34,8 +34,8 @@ public class DoorView : BaseView<DoorView>
         MonoSingleton<AudioManager>.Instance.PlaySoundEffect(SFXType.Window_open);
 
         viewRenderer.transform.position = doorClosePos.position;
-        iTween.MoveTo(viewRenderer.gameObject, doorOpenPos.position, Config.DOOR_CLOSE_DURATION);
-        yield return new WaitForSeconds(Config.DOOR_CLOSE_DURATION);
+        iTween.MoveTo(viewRenderer.gameObject, doorOpenPos.position, Config.DOOR_OPEN_DURATION);
+        yield return new WaitForSeconds(Config.DOOR_OPEN_DURATION);
     }
 
     public IEnumerator PlayDoorCloseAnimationCo()
@@ -43,8 +43,8 @@ public class DoorView : BaseView<DoorView>
         MonoSingleton<AudioManager>.Instance.PlaySoundEffect(SFXType.Window_open);
 
         viewRenderer.transform.position = doorOpenPos.position;
-        iTween.MoveTo(viewRenderer.gameObject, doorClosePos.position, Config.DOOR_OPEN_DURATION);
-        yield return new WaitForSeconds(Config.DOOR_OPEN_DURATION);
+        iTween.MoveTo(viewRenderer.gameObject, doorClosePos.position, Config.DOOR_CLOSE_DURATION);
+        yield return new WaitForSeconds(Config.DOOR_CLOSE_DURATION);
     }
 
     public override void SetInteractable(bool active)

@@ -606,7 +606,7 @@ public class GameData : MonoSingleton<GameData>
     {
         operation.Clear();
         operation.desription = "Loading Database";
-        operation.AddTotal(17);
+        operation.AddTotal(18);
         Clear();
         
         Dictionary<string,TextAsset> loadedData = new Dictionary<string, TextAsset>();

@@ -50,8 +50,8 @@ public class LoadingOpration
     public float percentage
     {
         // Ratio of finished steps to total steps: AddTotal(4) followed by AddFinished(1) gives
-        // 0.25.
-        get { return (float)currentProgress / (float)totalProgress; }
+        // 0.25, and no total yet gives 0.
+        get { return totalProgress == 0 ? 0f : (float)currentProgress / (float)totalProgress; }
     }
 
     public LoadingOpration()

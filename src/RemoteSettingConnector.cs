@@ -50,6 +50,7 @@ public partial class RemoteSettingConnector
                 {
                     Debug.Log("New settings loaded this session; update values accordingly.");
                     bool val = ConfigManager.appConfig.GetBool($"TEST_FLIGHT_{configParam}");
+                    ConfigManager.FetchCompleted -= ApplyRemoteSettings;
                     onComplete.Invoke(val);
                 }
 

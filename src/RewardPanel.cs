@@ -143,7 +143,7 @@ public class RewardPanel : UIPanel
         rewards.Add(MonoSingleton<GameData>.Instance.GetRefRewardById("10001"));
         rewards.Add(MonoSingleton<GameData>.Instance.GetRefRewardById("10002"));
         rewards.Add(MonoSingleton<GameData>.Instance.GetRefRewardById("10003"));
-        OnOpened(rewards);
+        OnOpened(rewards, null);
     }
 
     [Button("Test2")]
@@ -152,7 +152,7 @@ public class RewardPanel : UIPanel
         var rewards = new List<RefReward>();
         rewards.Add(MonoSingleton<GameData>.Instance.GetRefRewardById("10001"));
         rewards.Add(MonoSingleton<GameData>.Instance.GetRefRewardById("10002"));
-        OnOpened(rewards);
+        OnOpened(rewards, null);
     }
 
     [Button("Test1")]
@@ -160,7 +160,7 @@ public class RewardPanel : UIPanel
     {
         var rewards = new List<RefReward>();
         rewards.Add(MonoSingleton<GameData>.Instance.GetRefRewardById("10001"));
-        OnOpened(rewards);
+        OnOpened(rewards, null);
     }
 
     #endregion
