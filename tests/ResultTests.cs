@@ -64,10 +64,11 @@ public class ResultTests
     [Fact]
     public void FinishPlaysTheMatchedEndingScoresAndUnlocksChapter2()
     {
-        // The radio, the main story's first item, damaged on day 2: the NOT_EQUAL ending.
+        // The radio, the main story's first item, damaged on day 2: the NOT_EQUAL ending, whatever
+        // becomes of the watch, repaired here.
         using var run = Saved(3, 100, "storyC1Main", "'2@[{itemRefId:\\'c1Radio\\',price:20}]'", "'COLLECT_ALL_ENDING_OF_CHAPTER#chapter1:4'");
         using var game = new Session(run);
-        Open(game);
+        game.Screen(GameRun.Shown(Open(game)));
         Assert.Contains("title: 第3/3天账单", UntilBill(game));
         Assert.Contains("干得好", game.Screen("click BillPanel CLOSE", "wait 1"));
         Assert.Contains("panel CutscenePanel", game.Screen("click DialoguePanel FORCE_CLOSE", "wait 1"));
@@ -79,9 +80,9 @@ public class ResultTests
         Assert.DoesNotContain("CONTINUE", banner);
         string score = game.Screen("click GameOverPanel SKIP", "wait 8");
         Assert.Contains("panelTitle: 结算", score);
-        Assert.Contains("ratingText: B", score);
+        Assert.Contains("ratingText: A", score);
         Assert.Contains("progressionText: 100%", score);
-        Assert.Contains("repairPercentText: 0%", score);
+        Assert.Contains("repairPercentText: 50%", score);
         Assert.Contains("totalLostText: 20", score);
         Assert.Contains("[GameOverPanel/panelRoot/continueBtn] CONTINUE\n", score);
         string menu = game.Screen("click GameOverPanel CONTINUE", "wait 3");
