@@ -51,17 +51,16 @@ public class EndingProgressPanel : UIPanel
         // Sets a generic heading on open; clicking an icon replaces it with that ending's name.
         descTitle.text = LocalizationManager.GetLocalizedText("endingIconPanel10001");
         // Parameter 0 must be a List<RefEnding>, or the cast throws.
-        List<RefEnding> displayListForChapter= (List<RefEnding>) param.GetValue(0);
-        SetDisplayForChapter(displayListForChapter);
+        SetDisplayForChapter((List<RefEnding>) param.GetValue(0));
     }
 
     void SetDisplayForChapter(List<RefEnding> endingDisplayList)
     {
         // Cells from a previous open are removed first; Destroy takes effect at the end of the
         // frame, so iterating the children while destroying them is fine.
-        foreach (var v in content)
+        foreach (Transform child in content)
         {
-            Destroy(((Transform)v).gameObject);
+            Destroy(child.gameObject);
         }
         foreach (var refEnding in endingDisplayList)
         {
@@ -70,8 +69,7 @@ public class EndingProgressPanel : UIPanel
             // refEnding.
             progressObj.InstantiateAsync(content).Completed += (op) =>
             {
-                var itemObj = op.Result;
-                var uiObj = itemObj.GetComponent<UIObject>();
+                var uiObj = op.Result.GetComponent<UIObject>();
                 var hasUnlocked = MonoSingleton<PlayerData>.Instance.IsEndingCompleted(refEnding.GetId());
                 if (hasUnlocked)
                 {
@@ -81,12 +79,12 @@ public class EndingProgressPanel : UIPanel
                     // "CutsceneSprite/abc.png". The click listener is added only after the sprite
                     // arrives, so a cell cannot be clicked before then.
                     Addressables.LoadAssetAsync<Sprite>(string.Format("CutsceneSprite/{0}.png", refEnding.endingIcon))
-                        .Completed += (e) =>
+                        .Completed += (op2) =>
                         {
-                            icon.sprite = e.Result;
+                            icon.sprite = op2.Result;
                             clickBtn.onClick.AddListener(() =>
                             {
-                                HandleIconButtonClicked(refEnding, e.Result);
+                                HandleIconButtonClicked(refEnding, op2.Result);
                             });
                         };
                 }

@@ -179,11 +179,11 @@ public class GameOverPanel : UIPanel
         if (currentChatper.isTutorial)
         {
             var tutorials = TutorialManager.GetTutorialListByLevel(currentLevel);
-            foreach (var v in tutorials)
+            foreach (var tutorial in tutorials)
             {
-                if (v.triggerCondition== RefTutorial.TriggerCondition.GAME_SUCCESS && success)
+                if (tutorial.triggerCondition== RefTutorial.TriggerCondition.GAME_SUCCESS && success)
                 {
-                    yield return TutorialManager.PlayTutorialCo(v);
+                    yield return TutorialManager.PlayTutorialCo(tutorial);
                 }
             }
         }

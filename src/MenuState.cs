@@ -114,7 +114,7 @@ public class MenuState : AState
         com.taptap.sdk.TapTapSDK.Instance.OpenTapTapForum(TapTapCallbackHandler.config);
     }
 
-    private void OnChapterSelected(string refChapter)
+    private void OnChapterSelected(string chapterRefId)
     {
         // Hides the menu objects while the chapter intro plays.
         MonoSingleton<JournalBookView>.Instance.SetVisible(false);
@@ -123,8 +123,8 @@ public class MenuState : AState
 
         // Must run first: it assigns selectedChapter, which the isTutorial check below reads, and
         // it sets the current level to 1.
-        PrepareChapterData(refChapter);
-        RefChapter chapterData = MonoSingleton<GameData>.Instance.GetRefChapterById(refChapter);
+        PrepareChapterData(chapterRefId);
+        RefChapter chapterData = MonoSingleton<GameData>.Instance.GetRefChapterById(chapterRefId);
 
         MonoSingleton<AudioManager>.Instance.SwitchBackgroundMusic(BGMType.Narrative_bgm);
         // OnInitCutsceneEnded runs when the intro cutscene closes and continues the chain with the
@@ -194,11 +194,11 @@ public class MenuState : AState
     #endregion
 
     #region PRIVATES
-    private void PrepareChapterData(string refChapter)
+    private void PrepareChapterData(string chapterRefId)
     {
-        selectedChapter = MonoSingleton<GameData>.Instance.GetRefChapterById(refChapter);
+        selectedChapter = MonoSingleton<GameData>.Instance.GetRefChapterById(chapterRefId);
 
-        MonoSingleton<PlayerData>.Instance.SetCurrentChapterRefId(refChapter);
+        MonoSingleton<PlayerData>.Instance.SetCurrentChapterRefId(chapterRefId);
         MonoSingleton<PlayerData>.Instance.SetCurrentLevel(1);
         MonoSingleton<PlayerData>.Instance.AddCurrentCoinAmount(selectedChapter.initCoin);
 

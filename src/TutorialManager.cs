@@ -32,9 +32,9 @@ public static class TutorialManager
             tutorials[refTutorial.tutorialLevel].Add(refTutorial);
         }
 
-        foreach(List<RefTutorial> tutorial in tutorials.Values)
+        foreach(List<RefTutorial> levelTutorials in tutorials.Values)
         {
-            tutorial.Sort();
+            levelTutorials.Sort();
         }
     }
 
@@ -62,9 +62,7 @@ public static class TutorialManager
 
         if (SceneManager.GetSceneByName("Tutorial").name==null)
         {
-            AsyncOperation op = SceneManager.LoadSceneAsync("Tutorial",LoadSceneMode.Additive);
-
-            yield return op;
+            yield return SceneManager.LoadSceneAsync("Tutorial",LoadSceneMode.Additive);
 
             yield return new WaitForEndOfFrame();
         }

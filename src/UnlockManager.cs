@@ -203,23 +203,23 @@ public static class UnlockManager
     {
         Debug.Log("progression:" + progression + " rate:" + repairRate);
 
-        float percentage = (progression + repairRate) * 100.0f / 25;
+        float rateScore = (progression + repairRate) * 100.0f / 25;
 
-        Debug.Log(percentage);
+        Debug.Log(rateScore);
 
-        if(percentage >= 8)
+        if(rateScore >= 8)
         {
             return RateType.S;
         }
-        else if(percentage >= 6)
+        else if(rateScore >= 6)
         {
             return RateType.A;
         }
-        else if (percentage >= 4)
+        else if (rateScore >= 4)
         {
             return RateType.B;
         }
-        else if (percentage >= 2)
+        else if (rateScore >= 2)
         {
             return RateType.C;
         }
@@ -237,13 +237,13 @@ public static class UnlockManager
 
         int damaged = PlayerData.Instance.GetItemDamagedCountRecord(itemId);
 
-        int total = repaired - damaged;
+        int netRepaired = repaired - damaged;
 
-        if(total >= refCustomer.goodCount)
+        if(netRepaired >= refCustomer.goodCount)
         {
             return RelationShip.GOOD;
         }
-        else if(total<= refCustomer.badCount)
+        else if(netRepaired<= refCustomer.badCount)
         {
             return RelationShip.BAD;
         }
