@@ -58,19 +58,19 @@ public class CollectionPanel : UIPanel
         {
             MonoSingleton<AudioManager>.Instance.PlaySoundEffect(SFXType.Button);
             // The id is the text after the first '@', so "OPEN_DESC@abc" gives "abc".
-            var ob = clickName.Split('@')[1];
-            var info = MonoSingleton<GameData>.Instance.GetRefItemById(ob);
-            var item = itemObjs[ob];
+            var itemId = clickName.Split('@')[1];
+            var info = MonoSingleton<GameData>.Instance.GetRefItemById(itemId);
+            var cell = itemObjs[itemId];
             descItemTitle.text = LocalizationManager.GetLocalizedText(info.itemName);
             descItemFixCount.text = String.Format(LocalizationManager
                     .GetLocalizedText("collectionPanel10003"),
-                MonoSingleton<PlayerData>.Instance.GetItemRepairedCountRecord(ob).ToString());
+                MonoSingleton<PlayerData>.Instance.GetItemRepairedCountRecord(itemId).ToString());
             descItemDamageCount.text = String.Format(LocalizationManager
                     .GetLocalizedText("collectionPanel10004"),
-                MonoSingleton<PlayerData>.Instance.GetItemDamagedCountRecord(ob).ToString());
+                MonoSingleton<PlayerData>.Instance.GetItemDamagedCountRecord(itemId).ToString());
             // Child 0 of a cell holds the repaired sprite set in SpawnItems, so the card reuses it
             // without loading anything.
-            descItemImg.sprite = item.itemObj.transform.GetChild(0).GetComponent<Image>().sprite;
+            descItemImg.sprite = cell.itemObj.transform.GetChild(0).GetComponent<Image>().sprite;
             AdjustImageScale(descItemImg,descItemImg.transform.parent.GetComponent<RectTransform>());
             descBg.SetActive(true);
 
@@ -92,11 +92,11 @@ public class CollectionPanel : UIPanel
         
         // Cells made by Addressables are released; if ReleaseInstance returns false the object was
         // not made that way, so it is destroyed directly.
-        foreach (Transform tt in content)
+        foreach (Transform child in content)
         {
-            if (!Addressables.ReleaseInstance(tt.gameObject))
+            if (!Addressables.ReleaseInstance(child.gameObject))
             {
-                Destroy(tt.gameObject);
+                Destroy(child.gameObject);
             }
         }
         itemObjs.Clear();
@@ -113,15 +113,15 @@ public class CollectionPanel : UIPanel
             filterData.Add(chapter.GetId());
         }
         List<string> displayNames = new List<string>();
-        foreach (var perData in filterData)
+        foreach (var filterValue in filterData)
         {
-            if (perData == defaultOption)
+            if (filterValue == defaultOption)
             {
                 displayNames.Add(LocalizationManager.GetLocalizedText("collectionPanel10002"));
             }
             else
             {
-                var refData = MonoSingleton<GameData>.Instance.GetRefChapterById(perData);
+                var refData = MonoSingleton<GameData>.Instance.GetRefChapterById(filterValue);
                 displayNames.Add(LocalizationManager.GetLocalizedText(refData.chapterName));
             }
         }
@@ -140,19 +140,19 @@ public class CollectionPanel : UIPanel
             //Gather Item of Name to Sprite mapping
             assetName2SpriteMapping.Add(go.name, go.GetComponent<ItemAsset>().repaired);
         });
-        var itemCount = MonoSingleton<GameData>.Instance.GetRefItemList();
-        foreach (var item in itemCount)
+        var itemList = MonoSingleton<GameData>.Instance.GetRefItemList();
+        foreach (var item in itemList)
         {
             // The instantiation is not awaited, so every cell is requested at once, the callbacks
             // run later, and the progress lines after the loop run before any cell exists.
             Addressables.InstantiateAsync(itemObject, content).Completed += (op) =>
             {
            
-                CellObj newItemObj = new CellObj();
-                newItemObj.itemObj = op.Result;
-                newItemObj.refItem = item.Value;
-                itemObjs.Add(item.Value.GetId(),newItemObj);
-                onFilterChanged += newItemObj.OnFilterChanged;
+                CellObj cell = new CellObj();
+                cell.itemObj = op.Result;
+                cell.refItem = item.Value;
+                itemObjs.Add(item.Value.GetId(),cell);
+                onFilterChanged += cell.OnFilterChanged;
                 var button = op.Result.GetComponent<Button>();
                 var img = op.Result.transform.GetChild(0)
                     .GetComponent<Image>();
@@ -177,10 +177,10 @@ public class CollectionPanel : UIPanel
 
         // Share of repaired items, rounded up for the text: 13 repaired of 40 gives 0.325, a fill
         // of 0.325 and "33".
-        var toNum = (float)MonoSingleton<PlayerData>.Instance.GetTotalRepairedItemCount() / (float)itemCount.Count;
-        progressFill.fillAmount = toNum;
+        var progress = (float)MonoSingleton<PlayerData>.Instance.GetTotalRepairedItemCount() / itemList.Count;
+        progressFill.fillAmount = progress;
         descProgressText.text =
-            String.Format(LocalizationManager.GetLocalizedText("collectionPanel10005"), Mathf.CeilToInt(toNum * 100).ToString());
+            String.Format(LocalizationManager.GetLocalizedText("collectionPanel10005"), Mathf.CeilToInt(progress * 100).ToString());
     }
 
      /// <summary>

@@ -51,7 +51,7 @@ public class LoadingOpration
     {
         // Ratio of finished steps to total steps: AddTotal(4) followed by AddFinished(1) gives
         // 0.25, and no total yet gives 0.
-        get { return totalProgress == 0 ? 0f : (float)currentProgress / (float)totalProgress; }
+        get { return totalProgress == 0 ? 0f : (float)currentProgress / totalProgress; }
     }
 
     public LoadingOpration()

@@ -7,7 +7,7 @@ public class RefReward : RawData
 {
     public readonly string rewardRefId;
     /// <summary>
-    /// 权重 (用于抽签 - 具体的抽签方法请看RewardController)
+    /// 权重 (用于抽签 - 具体的抽签方法请看RewardManager)
     /// </summary>
     public readonly int weight;
     /// <summary>

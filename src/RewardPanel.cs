@@ -86,9 +86,8 @@ public class RewardPanel : UIPanel
         // second. The tween uses unscaled time, so it still plays when the time scale is zero.
         foreach (var item in rewardObjects)
         {
-            var script = (Component)item;
-            script.transform.localScale = Vector3.zero;
-            iTween.ScaleTo(script.gameObject, iTween.Hash(
+            item.transform.localScale = Vector3.zero;
+            iTween.ScaleTo(item.gameObject, iTween.Hash(
                 "scale", Vector3.one,
                 "islocal", true,
                 "time", 1f,

@@ -52,9 +52,9 @@ public class ShopPanel : UIPanel, IUnityAdsListener
 
         currentUIList.Clear();
 
-        foreach (Transform r in itemSpawnRoot)
+        foreach (Transform child in itemSpawnRoot)
         {
-            Destroy(r.gameObject);
+            Destroy(child.gameObject);
         }
 
         foreach (RefTool refTool in MonoSingleton<GameData>.Instance.GetRefToolList())
@@ -170,16 +170,14 @@ public class ShopPanel : UIPanel, IUnityAdsListener
         else if (clickName.Contains("EQUIPETOOL"))
         {
             MonoSingleton<AudioManager>.Instance.PlaySoundEffect(SFXType.Button);
-            string[] split = clickName.Split('_');
-            ToolManager.TryEquipTool(split[1]);
+            ToolManager.TryEquipTool(clickName.Split('_')[1]);
 
             UpdateToolObjView();
         }
         else if (clickName.Contains("REMOVETOOL"))
         {
             MonoSingleton<AudioManager>.Instance.PlaySoundEffect(SFXType.Button);
-            string[] split = clickName.Split('_');
-            ToolManager.TryUnEquipTool(split[1]);
+            ToolManager.TryUnEquipTool(clickName.Split('_')[1]);
 
             UpdateToolObjView();
         }

@@ -65,8 +65,7 @@ public class ToolHUD : UIHud
             // flattened to z 0 before the effect plays there.
             var pos = MonoSingleton<CameraManager>.Instance.MainCamera.ScreenToWorldPoint(clickSlot.toolIcon.transform.position);
             pos.z = 0;
-            var sprite = clickSlot.toolIcon.sprite;
-            EffectManager.PlayEffect(EffectType.Tool_Effect, pos, sprite);
+            EffectManager.PlayEffect(EffectType.Tool_Effect, pos, clickSlot.toolIcon.sprite);
         }
     }
 
@@ -157,18 +156,17 @@ public class ToolHUD : UIHud
                 currentSlot.toolIcon.sprite = op.Result;
                 currentSlot.toolData = currenToolData;
             }
-            var text = currentSlot.toolQty;
             // Passive tools show a dash instead of a quantity; all other tools show the player's
             // current count.
             if (currenToolData.type == "PASSIVE")
             {
                 // 是被動技能
-                text.text = "-";
+                currentSlot.toolQty.text = "-";
             }
             else
             {
                 var qty = MonoSingleton<PlayerData>.Instance.GetToolQuantityById(currenToolData.GetId());
-                text.text = qty.ToString();
+                currentSlot.toolQty.text = qty.ToString();
             }
         }
 
