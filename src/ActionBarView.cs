@@ -79,9 +79,9 @@ public class ActionBarView : BaseView<ActionBarView>
         {
             t.gameObject.SetActive(t.name == gesture.special.ToString());
         }
-        Addressables.LoadAssetAsync<Sprite>(MakeLoadKey(gesture.refGesture)).Completed += (op2) =>
+        Addressables.LoadAssetAsync<Sprite>(MakeLoadKey(gesture.refGesture)).Completed += (op) =>
         {
-            container.actionIcon.sprite = op2.Result;
+            container.actionIcon.sprite = op.Result;
         };
     }
 
@@ -115,10 +115,8 @@ public class ActionBarView : BaseView<ActionBarView>
         UpdateViewPosition(-maxActionInRow, duration: 0);
         UpdateViewPosition(currentIndex);
 
-        foreach (var g in gestures)
+        foreach (var gesture in gestures)
         {
-            var pair = g;
-
             var op = Addressables.InstantiateAsync(monitorObj, content, instantiateInWorldSpace : false, trackHandle : true);
             // Each spawn is awaited, so containers are added in gesture order and match the
             // indexes used by CompleteAction and UpdateDisplayAt.
@@ -131,14 +129,14 @@ public class ActionBarView : BaseView<ActionBarView>
             var specials = obj.TryGetGameObject("special").transform;
             foreach (Transform t in specials)
             {
-                if (t.name == pair.special.ToString())
+                if (t.name == gesture.special.ToString())
                 {
                     t.gameObject.SetActive(true);
                     break;
                 }
             }
             colorIcon.color = neturalColor;
-            Addressables.LoadAssetAsync<Sprite>(MakeLoadKey(pair.refGesture)).Completed += (op2) =>
+            Addressables.LoadAssetAsync<Sprite>(MakeLoadKey(gesture.refGesture)).Completed += (op2) =>
             {
                 actionIcon.sprite = op2.Result;
             };
@@ -166,7 +164,7 @@ public class ActionBarView : BaseView<ActionBarView>
 
     private string MakeLoadKey(RefGesture gesture)
     {
-        return string.Format("GestureSprite/{0}.png", gesture.RefKey.ToString());
+        return string.Format("GestureSprite/{0}.png", gesture.RefKey);
     }
 
     /// <summary>

@@ -47,17 +47,17 @@ public class ChapterSelectPanel : UIPanel
         if(clickName.Contains("PROGRESS")){
             AudioManager.Instance.PlaySoundEffect(SFXType.Button);
             var chapterRefId = clickName.Split('_')[1];
-            var c = GameData.Instance.GetRefChapterById(chapterRefId);
-            var panelParams = new object[] { chapterEndingMapping[c] };
+            var chapter = GameData.Instance.GetRefChapterById(chapterRefId);
+            var panelParams = new object[] { chapterEndingMapping[chapter] };
             UIManager.OpenPanel<EndingProgressPanel>(panelParams);
         }else if(clickName.Contains("CLICK")){
             AudioManager.Instance.PlaySoundEffect(SFXType.Book_News_flipping);
             selectedChapterId = clickName.Split('_')[1];
-            var c = GameData.Instance.GetRefChapterById(selectedChapterId);
+            var chapter = GameData.Instance.GetRefChapterById(selectedChapterId);
             var popupParams = new object[]{
                 this, 
                 LocalizationManager.GetLocalizedText("notification10007"),
-                string.Format(LocalizationManager.GetLocalizedText("notification10001"),LocalizationManager.GetLocalizedText(c.chapterName)),
+                string.Format(LocalizationManager.GetLocalizedText("notification10001"),LocalizationManager.GetLocalizedText(chapter.chapterName)),
                 "OnPopupConfirm", 
                 "OnPopupCancel"
             };
@@ -69,8 +69,8 @@ public class ChapterSelectPanel : UIPanel
     }
 
     private void ClearAll(){
-        foreach(Transform c in chapterSelectRoot.transform){
-            Destroy(c.gameObject);
+        foreach(Transform child in chapterSelectRoot.transform){
+            Destroy(child.gameObject);
         }
     }
 
@@ -97,7 +97,6 @@ public class ChapterSelectPanel : UIPanel
     private void SetupPanel(){
         chapterTitle.text = LocalizationManager.GetLocalizedText("chapterPanel10001");
         foreach(var chapter in GameData.Instance.GetRefChapterList()){
-                var aChapter = chapter;
                 chapterSelectObj.InstantiateAsync(chapterSelectRoot.transform,false).Completed += op =>
             {
                 UIObject entry = op.Result.GetComponent<UIObject>();
@@ -111,40 +110,40 @@ public class ChapterSelectPanel : UIPanel
                 Image chapterImg = entry.TryGetComponent<Image>("chapterImg");
                 Image chapterBgImg = entry.TryGetComponent<Image>("chapterImgBg");
                 Image completeMark = entry.TryGetComponent<Image>("completeMark");
-                var totalEntry = chapterEndingMapping[aChapter].Count;
+                var totalEntry = chapterEndingMapping[chapter].Count;
                 var completed = 0;
-                foreach (var ending in chapterEndingMapping[aChapter])
+                foreach (var ending in chapterEndingMapping[chapter])
                 {
                     if (PlayerData.Instance.IsEndingCompleted(ending.endingRefId))
                     {
                         completed += 1;
                     }
                 }
-                chapterName.text = LocalizationManager.GetLocalizedText(aChapter.chapterName);
+                chapterName.text = LocalizationManager.GetLocalizedText(chapter.chapterName);
                 completeMark.gameObject.SetActive(completed >= totalEntry && totalEntry != 0);
                 progressTitle.text = LocalizationManager.GetLocalizedText("chapterPanel10002");
                 progressTxt.text = string.Format("{0} / {1}", completed,totalEntry);
-                chapterImg.fillAmount = totalEntry == 0 ? 0f : (float)completed / (float)totalEntry;
-                var spriteHandle = Addressables.LoadAssetAsync<Sprite>(string.Format("ChapterSprite/{0}.png", aChapter.chapterImg));
+                chapterImg.fillAmount = totalEntry == 0 ? 0f : (float)completed / totalEntry;
+                var spriteHandle = Addressables.LoadAssetAsync<Sprite>(string.Format("ChapterSprite/{0}.png", chapter.chapterImg));
                 spriteHandle.Completed += op2 => chapterImg.sprite = op2.Result;
-                spriteHandle = Addressables.LoadAssetAsync<Sprite>(string.Format("ChapterSprite/{0}_bg.png", aChapter.chapterImg));
+                spriteHandle = Addressables.LoadAssetAsync<Sprite>(string.Format("ChapterSprite/{0}_bg.png", chapter.chapterImg));
                 spriteHandle.Completed += op3 => chapterBgImg.sprite = op3.Result;
-                var isLocked = !UnlockManager.IsChapterUnlocked(aChapter.GetId());
+                var isLocked = !UnlockManager.IsChapterUnlocked(chapter.GetId());
                 lockedOverlay.gameObject.SetActive(isLocked);
-                Debug.Log(aChapter.chapterRefId + ":" + isLocked);
+                Debug.Log(chapter.chapterRefId + ":" + isLocked);
                 if(isLocked){
-                    if(aChapter.unlockCondition == ChapterUnlockCondition.COMPLETE_CHAPTER){
+                    if(chapter.unlockCondition == ChapterUnlockCondition.COMPLETE_CHAPTER){
                         lockOverlayTxt.text = string.Format(
                             LocalizationManager.GetLocalizedText("chapterPanel10005"),
-                            LocalizationManager.GetLocalizedText(GameData.Instance.GetRefChapterById(aChapter.checkStr).chapterName)
+                            LocalizationManager.GetLocalizedText(GameData.Instance.GetRefChapterById(chapter.checkStr).chapterName)
                             );
                     }else{
                         lockOverlayTxt.text = LocalizationManager.GetLocalizedText("chapterPanel10004");
                     }
-                    progressBtn.onClick.AddListener(() => ProcessClick("PROGRESS_" + aChapter.chapterRefId));
+                    progressBtn.onClick.AddListener(() => ProcessClick("PROGRESS_" + chapter.chapterRefId));
                 }else{
-                    progressBtn.onClick.AddListener(() => ProcessClick("PROGRESS_" + aChapter.chapterRefId));
-                    button.onClick.AddListener(() => ProcessClick("CLICK_" + aChapter.chapterRefId));
+                    progressBtn.onClick.AddListener(() => ProcessClick("PROGRESS_" + chapter.chapterRefId));
+                    button.onClick.AddListener(() => ProcessClick("CLICK_" + chapter.chapterRefId));
                 }
                 
             };

@@ -17,7 +17,7 @@ public class GestureManager : MonoSingleton<GestureManager>
     public DrawDetector detector;
 
     private Dictionary<int, WeightedList<RefGesture>> gestureListByDifficulty = new Dictionary<int, WeightedList<RefGesture>>();
-    private Dictionary<RefGesture, GesturePattern> pattern2dataMapping = new Dictionary<RefGesture, GesturePattern>();
+    private Dictionary<RefGesture, GesturePattern> patternByGesture = new Dictionary<RefGesture, GesturePattern>();
 
     //All data will be loaded at the first place
     public IEnumerator InitCo()
@@ -51,7 +51,7 @@ public class GestureManager : MonoSingleton<GestureManager>
         {
             if (loadedPatterns.TryGetValue(refgesture.RefKey, out var mappedPattern))
             {
-                pattern2dataMapping.Add(refgesture, mappedPattern);
+                patternByGesture.Add(refgesture, mappedPattern);
             }
             else
             {
@@ -79,26 +79,26 @@ public class GestureManager : MonoSingleton<GestureManager>
         // on '#' into gesture ids, which are used in that order with no flip.
         if (item.itemConfig.Contains("FORCE$"))
         {
-            var tmpGestureList = new List<GestureData>();
+            var forcedGestureList = new List<GestureData>();
 
             var fixedGestures = item.itemConfig.Split('$')[1].Split('#');
 
             foreach (var gestureId in fixedGestures)
             {
-                tmpGestureList.Add(new GestureData(GameData.Instance.GetRefGestureById(gestureId), SpecialGesture.NONE));
+                forcedGestureList.Add(new GestureData(GameData.Instance.GetRefGestureById(gestureId), SpecialGesture.NONE));
             }
 
 
-            return tmpGestureList;
+            return forcedGestureList;
         }
         else
         {
             var specialWeightedList = new WeightedList<string>();
             var specialDict = ClientUtil.StringToIntDictionary(level.specialGestureConfig, '@', '#');
 
-            foreach (var dict in specialDict)
+            foreach (var pair in specialDict)
             {
-                specialWeightedList.Add(dict.Key, dict.Value);
+                specialWeightedList.Add(pair.Key, pair.Value);
             }
 
 
@@ -110,19 +110,19 @@ public class GestureManager : MonoSingleton<GestureManager>
                 int difficulty = int.Parse(key);
                 for (int i = 0; i < gestureConfig[key]; i++)
                 {
-                    SpecialGesture SpecialGesture =  SpecialGesture.NONE;
+                    SpecialGesture special =  SpecialGesture.NONE;
                     // The X flip chance is rolled first, and the Y chance only if it fails, so
                     // FLIPXY never comes from this method.
                     if(ClientUtil.ChanceSuccess100(Config.CHANCE_SPECIAL_GESTURE_FLIP_X))
                     {
-                        SpecialGesture =  SpecialGesture.FLIPX;
+                        special =  SpecialGesture.FLIPX;
                     }
                     else if(ClientUtil.ChanceSuccess100(Config.CHANCE_SPECIAL_GESTURE_FLIP_Y))
                     {
-                        SpecialGesture = SpecialGesture.FLIPY;
+                        special = SpecialGesture.FLIPY;
                     }
 
-                    gestureList.Add(new GestureData(GetRandomGestureByDifficulty(difficulty), SpecialGesture));
+                    gestureList.Add(new GestureData(GetRandomGestureByDifficulty(difficulty), special));
                 }
             }
             return gestureList;
@@ -141,8 +141,6 @@ public class GestureManager : MonoSingleton<GestureManager>
             Debug.Log(result.gesture.id + "=" + Mathf.RoundToInt(result.score.score * 100f) + "%");
 
             recoginziedGesture = result.gesture.id;
-
-            var pt = result.gesture.gesture.LastLine;
         }
         else
         {
@@ -170,7 +168,7 @@ public class GestureManager : MonoSingleton<GestureManager>
     {
         // Throws if the gesture had no pattern loaded in InitCo. The shared instantiated copy is
         // reset first, so it is the stored shape mirrored as this gesture says, whatever came before.
-        var pattern = pattern2dataMapping[gestureData.refGesture];
+        var pattern = patternByGesture[gestureData.refGesture];
         pattern.Reset();
 
         if(gestureData.special == SpecialGesture.FLIPX)

@@ -49,9 +49,9 @@ public class NewsPaperPanel : UIPanel
     {
         scrollRect.verticalNormalizedPosition = 1f;
         AudioManager.Instance.PlaySoundEffect(SFXType.Book_News_flipping);
-        foreach (Transform c in content)
+        foreach (Transform child in content)
         {
-            Destroy(c.gameObject);
+            Destroy(child.gameObject);
         }
         currentChapter = GameData.Instance.GetRefChapterById(PlayerData.Instance.GetCurrentChapterRefId());
         currentLevel = GameData.Instance.GetRefLevelByIndexAndSet(PlayerData.Instance.GetCurrentLevelIndex(), currentChapter.levelSet);
@@ -71,9 +71,9 @@ public class NewsPaperPanel : UIPanel
         var newsRefId = currentStory.storyNews[levelIndex-1];
         allNewsRefIds.Add(newsRefId);
         if(levelIndex > 1){
-            foreach(ItemRecord i in PlayerData.Instance.GetItemRecordByLevel(levelIndex - 1)){
-                if(i.success){
-                    var item = GameData.Instance.GetRefItemById(i.itemRefId);
+            foreach(ItemRecord record in PlayerData.Instance.GetItemRecordByLevel(levelIndex - 1)){
+                if(record.success){
+                    var item = GameData.Instance.GetRefItemById(record.itemRefId);
                     if(!string.IsNullOrEmpty(item.itemNews) && !allNewsRefIds.Contains(item.itemNews)){
                         allNewsRefIds.Add(item.itemNews);
                     }

@@ -46,7 +46,6 @@ public class RefGesture : RawData
     {
         this.gestureDifficulty = gestureDifficulty;
         this.gestureIndex = gestureIndex;
-        this.gestureDifficulty = gestureDifficulty;
         this.gestureWeight = gestureWeight;
         this.minLine = minLine;
         this.maxLine = maxLine;
