@@ -56,7 +56,7 @@ public class CoinHud : UIHud
 
     public override void Refresh(params object[] param)
     {
-        var newCue = (bool)param.GetValue(0);
+        var playAnimation = (bool)param.GetValue(0);
         var newCoinValue = MonoSingleton<PlayerData>.Instance.GetCurrentCoinAmount();
         var currentLevel = MonoSingleton<PlayerData>.Instance.GetCurrentLevelIndex();
         var currentChapter = MonoSingleton<PlayerData>.Instance.GetCurrentChapterRefId();
@@ -79,7 +79,7 @@ public class CoinHud : UIHud
             lastCoinValue = newCoinValue;
         }
         var diff = newCoinValue - lastCoinValue;
-        if (newCue)
+        if (playAnimation)
         {
             PlayDiffAnimation(diff);
             // The delay is coinInDuration + coinOutDuration, 1.5 s, so the number changes as the
@@ -99,15 +99,14 @@ public class CoinHud : UIHud
     void SetDisplayValue(int amount)
     {
         // The colour follows the sign of the total, not the sign of the change.
-        Color aim = amount >= 0 ? positiveColor : negativeColor;
+        Color color = amount >= 0 ? positiveColor : negativeColor;
         coinBase.text = amount.ToString();
-        coinBase.color = aim;
+        coinBase.color = color;
     }
     IEnumerator SetDisplayValueDelay(int from, int to, float delay)
     {
         yield return new WaitForSeconds(delay);
-        Color aim = to >= 0 ? positiveColor : negativeColor;
-        coinBase.color = aim;
+        coinBase.color = to >= 0 ? positiveColor : negativeColor;
         MonoSingleton<AudioManager>.Instance.PlaySoundEffect(to >= from ? SFXType.Coin_earned : SFXType.Coin_lost);
         // Steps by 10 per frame and then snaps to the exact amount: from 100 to 135 it shows 110,
         // 120, 130, then 135.
@@ -156,15 +155,15 @@ public class CoinHud : UIHud
     {
      
         // Each coin starts at the origin's local position under the effect image's parent.
-        var nobj = coinPooler.Get(origin.transform.localPosition,Vector3.one,coinGainEffect.transform.parent);
+        var coin = coinPooler.Get(origin.transform.localPosition,Vector3.one,coinGainEffect.transform.parent);
         var dir = ClientUtil.RandomVector();
         float distance = UnityEngine.Random.Range(minCoinDistance, maxCoinDistance);
-        iTween.MoveTo(nobj, nobj.transform.position + (Vector3)dir * distance, coinInDuration);
+        iTween.MoveTo(coin, coin.transform.position + (Vector3)dir * distance, coinInDuration);
         // An extra random wait of up to 0.2 s staggers the return flights.
         yield return new WaitForSeconds(coinInDuration + UnityEngine.Random.Range(0, 0.2f));
-        iTween.MoveTo(nobj, target.position, coinOutDuration);
+        iTween.MoveTo(coin, target.position, coinOutDuration);
         yield return new WaitForSeconds(coinOutDuration);
         // The coin goes back to the pool once its flight time has passed.
-        coinPooler.Free(nobj);
+        coinPooler.Free(coin);
     }
 }

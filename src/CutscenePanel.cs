@@ -64,7 +64,7 @@ public class CutscenePanel : UIPanel
         RefCutscene cutscene = GameData.Instance.GetRefCutsceneById(cutsceneToPlay);
         string typedStr = "";
         string textToDisplay = "";
-        foreach (var cutsceneRefText in cutscene.eventList)
+        foreach (var eventRefId in cutscene.eventList)
         {
             while (paused)
             {
@@ -73,7 +73,7 @@ public class CutscenePanel : UIPanel
             isTyping = true;
             skip = false;
             typedStr = "";
-            RefEvent refEvent = GameData.Instance.GetRefEventById(cutsceneRefText);
+            RefEvent refEvent = GameData.Instance.GetRefEventById(eventRefId);
             textToDisplay = LocalizationManager.GetLocalizedText(refEvent.eventDesc);
             for (int i = 0; i < textToDisplay.Length; i++)
             {

@@ -1,7 +1,7 @@
 /*
  * Holds every design table of the game in memory and answers lookups on them. LoadDataCo is the
  * entry point: it loads all text assets labelled "Data" through Addressables into a name-keyed
- * dictionary, then runs ProcessRefDataV2 once per table. Each ProcessRefDataV2 pass parses one
+ * dictionary, then runs ProcessRefData once per table. Each ProcessRefData pass parses one
  * CSV, passes the rows to that table's Set method, and then advances the shared loading progress.
  * The Set methods keep, sort or index the parsed rows, and the Get methods read those fields, so
  * lookups are only meaningful after LoadDataCo has finished. Most by-id lookups scan a list, log
@@ -612,7 +612,7 @@ public class GameData : MonoSingleton<GameData>
         Dictionary<string,TextAsset> loadedData = new Dictionary<string, TextAsset>();
 
         // The per-asset callback fills loadedData keyed by asset name, so each table's CSV must
-        // carry the name ProcessRefDataV2 looks up; two assets with the same name make Add throw.
+        // carry the name ProcessRefData looks up; two assets with the same name make Add throw.
         AsyncOperationHandle<IList<TextAsset>> operationHandle = Addressables.LoadAssetsAsync<TextAsset>("Data", text =>
         {
             loadedData.Add(text.name,text);
@@ -623,27 +623,27 @@ public class GameData : MonoSingleton<GameData>
         
         
         // Tables are parsed one after another, each waiting for the previous one to report back.
-        yield return ProcessRefDataV2<RefStory>(loadedData, SetRefStoryList, operation);
-        yield return ProcessRefDataV2<RefEnding>(loadedData, SetRefEndingList, operation);
-        yield return ProcessRefDataV2<RefCutscene>(loadedData, SetRefCutsceneList, operation);
-        yield return ProcessRefDataV2<RefChapter>(loadedData, SetRefChapterList, operation);
-        yield return ProcessRefDataV2<RefItem>(loadedData, SetRefItemList,operation);
-        yield return ProcessRefDataV2<RefTool>(loadedData, SetRefToolList,operation);
-        yield return ProcessRefDataV2<RefText>(loadedData, SetRefTextList,operation);
-        yield return ProcessRefDataV2<RefCustomer>(loadedData, SetRefCustomerList,operation);
-        yield return ProcessRefDataV2<RefLevel>(loadedData, SetRefLevelList,operation);
-        yield return ProcessRefDataV2<RefGameConstant>(loadedData, SetRefGameConstantList,operation);
-        yield return ProcessRefDataV2<RefEvent>(loadedData, SetRefEventList,operation);
-        yield return ProcessRefDataV2<RefGesture>(loadedData, SetRefGestureList,operation);
+        yield return ProcessRefData<RefStory>(loadedData, SetRefStoryList, operation);
+        yield return ProcessRefData<RefEnding>(loadedData, SetRefEndingList, operation);
+        yield return ProcessRefData<RefCutscene>(loadedData, SetRefCutsceneList, operation);
+        yield return ProcessRefData<RefChapter>(loadedData, SetRefChapterList, operation);
+        yield return ProcessRefData<RefItem>(loadedData, SetRefItemList,operation);
+        yield return ProcessRefData<RefTool>(loadedData, SetRefToolList,operation);
+        yield return ProcessRefData<RefText>(loadedData, SetRefTextList,operation);
+        yield return ProcessRefData<RefCustomer>(loadedData, SetRefCustomerList,operation);
+        yield return ProcessRefData<RefLevel>(loadedData, SetRefLevelList,operation);
+        yield return ProcessRefData<RefGameConstant>(loadedData, SetRefGameConstantList,operation);
+        yield return ProcessRefData<RefEvent>(loadedData, SetRefEventList,operation);
+        yield return ProcessRefData<RefGesture>(loadedData, SetRefGestureList,operation);
         // Second pass over the text table: the RefInGameText asset is read into RefText rows and
         // merged into the same dictionary as the RefText file.
-        yield return ProcessRefDataV2<RefText>(loadedData, SetRefTextList,operation, "RefInGameText");
-        yield return ProcessRefDataV2<RefAchievement>(loadedData, SetRefAchievementList,operation);
+        yield return ProcessRefData<RefText>(loadedData, SetRefTextList,operation, "RefInGameText");
+        yield return ProcessRefData<RefAchievement>(loadedData, SetRefAchievementList,operation);
 
-        yield return ProcessRefDataV2<RefNewsPaper>(loadedData, SetRefNewsPaperList, operation);
-        yield return ProcessRefDataV2<RefRanking>(loadedData, SetRefRankingList, operation);
-        yield return ProcessRefDataV2<RefTutorial>(loadedData, SetRefTutorialList, operation);
-        yield return ProcessRefDataV2<RefReward>(loadedData, SetRefRewardList, operation);
+        yield return ProcessRefData<RefNewsPaper>(loadedData, SetRefNewsPaperList, operation);
+        yield return ProcessRefData<RefRanking>(loadedData, SetRefRankingList, operation);
+        yield return ProcessRefData<RefTutorial>(loadedData, SetRefTutorialList, operation);
+        yield return ProcessRefData<RefReward>(loadedData, SetRefRewardList, operation);
         
         Debug.Log("Game Data Loaded");
         
@@ -654,7 +654,7 @@ public class GameData : MonoSingleton<GameData>
     /// found by typeof(T).ToString(), the type's full name, so a RefStory type outside any
     /// namespace reads the asset named RefStory; a missing name throws KeyNotFoundException.
     /// </summary>
-    private IEnumerator ProcessRefDataV2<T>(Dictionary<string, TextAsset> data, Action<List<T>> handle, LoadingOpration opration, string overwriteFile = "") where T: RawData
+    private IEnumerator ProcessRefData<T>(Dictionary<string, TextAsset> data, Action<List<T>> handle, LoadingOpration opration, string overwriteFile = "") where T: RawData
     {
         bool finished = false;
         TextAsset dataText;
@@ -669,8 +669,8 @@ public class GameData : MonoSingleton<GameData>
         Debug.Log(typeof(T));
         // The parsed records reach this callback, which turns them into a list for the Set method
         // and raises finished.
-        CsvReader.ProcessCsvRecords<T>(dataText, handelr =>{
-            handle?.Invoke(handelr.ToList());
+        CsvReader.ProcessCsvRecords<T>(dataText, records =>{
+            handle?.Invoke(records.ToList());
             finished = true;
         });
         // Waits one frame per pass until the callback has run; if it is never invoked the

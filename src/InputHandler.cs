@@ -93,7 +93,6 @@ public class PCInputHandler : InputHandlerBase
 
     public override RefGesture GetInputGesture()
     {
-        var e = Event.current;
         // If several mapped keys go down in the same frame, the first key in dictionary order
         // wins.
         foreach (var keycode in keycode2DataMapping.Keys)

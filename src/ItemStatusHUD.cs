@@ -79,11 +79,11 @@ public class ItemStatusHUD : UIHud
         var income = Modifier.REPAIR_INCOME_MODIFIER.value;
         var lost = Modifier.REPAIR_LOST_MODIFIER.value;
         var refCustomer = GameData.Instance.GetRefCustomerById(refItem.customerId);
-        var rs = UnlockManager.GetRelationshipStateByItem(refItem.GetId());
-        if(rs  == RelationShip.GOOD){
+        var relationship = UnlockManager.GetRelationshipStateByItem(refItem.GetId());
+        if(relationship  == RelationShip.GOOD){
             income = income * refCustomer.goodMult;
         }
-        if(rs == RelationShip.BAD){
+        if(relationship == RelationShip.BAD){
             lost = lost * refCustomer.badMult;
         }
         if(income > 1){

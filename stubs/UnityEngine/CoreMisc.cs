@@ -149,12 +149,3 @@ namespace UnityEngine
         public RequireComponent(Type type) { m_Type0 = type; }
     }
 }
-
-namespace UnityEngine
-{
-    /// <summary>The IMGUI event being processed; none outside OnGUI.</summary>
-    public sealed class Event
-    {
-        public static Event current { get { return null; } }
-    }
-}
