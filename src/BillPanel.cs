@@ -40,9 +40,9 @@ public class BillPanel : UIPanel
         AudioManager.Instance.PlaySoundEffect(SFXType.Billing);
         AudioManager.Instance.SwitchBackgroundMusic( BGMType.Billing_bgm, false, false);
 
-        foreach (Transform c in content)
+        foreach (Transform child in content)
         {
-            Destroy(c.gameObject);
+            Destroy(child.gameObject);
         }
 
         AudioManager.Instance.PlaySoundEffect(SFXType.Book_News_flipping);
@@ -117,7 +117,6 @@ public class BillPanel : UIPanel
             Addressables.InstantiateAsync(billObj, content, false, true).Completed += op => {
                 RefItem refItem = GameData.Instance.GetRefItemById(record.itemRefId);
                 UIObject entry = op.Result.GetComponent<UIObject>();
-                CanvasGroup group = op.Result.GetComponent<CanvasGroup>();
                 TextMeshProUGUI entryName = entry.TryGetComponent<TextMeshProUGUI>("entryName");
                 TextMeshProUGUI entryValue = entry.TryGetComponent<TextMeshProUGUI>("entryValue");
                 var sign = record.success ? "+" : "-";

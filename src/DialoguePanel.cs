@@ -120,7 +120,6 @@ public class DialoguePanel : UIPanel
     {
         paused = false;
         string typedStr = "";
-        string textToDisplay = "";
         RefCustomer refCustomer = MonoSingleton<GameData>.Instance.GetRefCustomerById(customerRefId);
         string parsedText = LocalizationManager.GetLocalizedText(DialogueByRelationShip(refCustomer));
         relationshipText.text = GetRelationshipText();
@@ -150,16 +149,14 @@ public class DialoguePanel : UIPanel
             typedStr = "";
             mainSpeaker.text = LocalizationManager.GetLocalizedText(refCustomer.customerName);
             
-            textToDisplay = dialogueText;            
-
             string bufferText = "";
             bool inBuffer = false;
             // Text between '<' and '>' is gathered in bufferText and written only together with
             // the next visible character, so a rich-text tag never shows half-typed: for "a<i>b"
             // the box shows "a", then "a<i>b".
-            for (int j = 0; j < textToDisplay.Length; j++)
+            for (int j = 0; j < dialogueText.Length; j++)
             {
-                char nextCharacter = textToDisplay[j];
+                char nextCharacter = dialogueText[j];
                 if (inBuffer)
                 {
                     if (nextCharacter == '>')
@@ -215,9 +212,9 @@ public class DialoguePanel : UIPanel
         {
             List<RefTutorial> tutorials = TutorialManager.GetTutorialListByLevel(currentLevel);
 
-            foreach (RefTutorial t in tutorials.Where(t => t.triggerCondition == RefTutorial.TriggerCondition.IN_DIALOGUE))
+            foreach (RefTutorial tutorial in tutorials.Where(t => t.triggerCondition == RefTutorial.TriggerCondition.IN_DIALOGUE))
             {
-                yield return TutorialManager.PlayTutorialCo(t);
+                yield return TutorialManager.PlayTutorialCo(tutorial);
             }
         }
         

@@ -7,7 +7,7 @@ public static class ItemManager
     public static void MakeItemPool(RefChapter currentChapter,int currentLevel)
     { 
         levelItemPool.Clear(); 
-        storyItemQueue.Clear();
+        storyItemPool.Clear();
 
         List<RefItem> itemList = new List<RefItem>();
 
@@ -77,9 +77,9 @@ public static class ItemManager
 
             List<string> selectedStoryItemList = new List<string>();
 
-            foreach(string storyItemId in chooseSubStoryList)
+            foreach(string storyId in chooseSubStoryList)
             {
-                RefStory stroy = GameData.Instance.GetRefStoryById(storyItemId);
+                RefStory stroy = GameData.Instance.GetRefStoryById(storyId);
                 
                 if (!string.IsNullOrEmpty(stroy.entryItem))
                 {
@@ -136,7 +136,7 @@ public static class ItemManager
         {
             if (item.isStoryItem)
             {
-                storyItemQueue.Add(item, item.itemWeight * difficultyDict[item.itemDifficulty.ToString()]);
+                storyItemPool.Add(item, item.itemWeight * difficultyDict[item.itemDifficulty.ToString()]);
             }
 
             levelItemPool.Add(item, item.itemWeight * difficultyDict[item.itemDifficulty.ToString()]);
@@ -147,21 +147,21 @@ public static class ItemManager
     public static RefItem TryGetNewItem(bool storyItemFirst = false)
     {
         RefItem item;
-        if (storyItemFirst && storyItemQueue.Count>0)
+        if (storyItemFirst && storyItemPool.Count>0)
         {
 
-            item = storyItemQueue.GetRandom();
+            item = storyItemPool.GetRandom();
 
-            storyItemQueue.Remove(item);
+            storyItemPool.Remove(item);
             levelItemPool.Remove(item);
         }
         else
         {
             item = levelItemPool.GetRandom();
 
-            if (storyItemQueue.Contains(item))
+            if (storyItemPool.Contains(item))
             {
-                storyItemQueue.Remove(item);
+                storyItemPool.Remove(item);
                 levelItemPool.Remove(item);
             }
         }
@@ -170,6 +170,6 @@ public static class ItemManager
         return item;
     }
 
-    static WeightedList<RefItem> storyItemQueue = new WeightedList<RefItem>();
+    static WeightedList<RefItem> storyItemPool = new WeightedList<RefItem>();
     static WeightedList<RefItem> levelItemPool = new WeightedList<RefItem>();
 }

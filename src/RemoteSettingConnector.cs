@@ -49,9 +49,9 @@ public partial class RemoteSettingConnector
                 else
                 {
                     Debug.Log("New settings loaded this session; update values accordingly.");
-                    bool val = ConfigManager.appConfig.GetBool($"TEST_FLIGHT_{configParam}");
+                    bool testFlightEnabled = ConfigManager.appConfig.GetBool($"TEST_FLIGHT_{configParam}");
                     ConfigManager.FetchCompleted -= ApplyRemoteSettings;
-                    onComplete.Invoke(val);
+                    onComplete.Invoke(testFlightEnabled);
                 }
 
                 break;

@@ -142,7 +142,7 @@ public class ResultState : AState
         float progressRate = levelIndex/ (float)currentChapter.totalLevel;
 
         int toolUsages = 0;
-        float repairPerfectRate = 0f;
+        float repairSuccessRate = 0f;
         // The PERFECT_REPAIR_REWARD constant is cast to int and added once for each perfect
         // success.
         int perfectBonus = (int)MonoSingleton<GameData>.Instance.GetRefGameConstantById("PERFECT_REPAIR_REWARD");
@@ -158,7 +158,7 @@ public class ResultState : AState
         {
             foreach (var itemRecord in itemRecordList)
             {
-                RefItem refObj = MonoSingleton<GameData>.Instance.GetRefItemById(itemRecord.itemRefId);
+                RefItem refItem = MonoSingleton<GameData>.Instance.GetRefItemById(itemRecord.itemRefId);
                 if (itemRecord.success)
                 {
                     successCount++;
@@ -179,16 +179,16 @@ public class ResultState : AState
         }
 
         // Sums the use counts across all tools.
-        foreach (var unit in MonoSingleton<PlayerData>.Instance.GetToolUseCount())
+        foreach (var toolUse in MonoSingleton<PlayerData>.Instance.GetToolUseCount())
         {
-            toolUsages += unit.Value;
+            toolUsages += toolUse.Value;
         }
 
 
         // The share of successful repairs, e.g. 3 successes and 1 failure give 0.75; no repair gives 0.
-        repairPerfectRate = successCount + failCount > 0 ? successCount / (float)(successCount + failCount) : 0f;
-        rateType = UnlockManager.CalculateRateType(progressRate, repairPerfectRate);
-        UIManager.OpenPanel<GameOverPanel>(onClosed, success, rateType, repairPerfectRate, progressRate, toolUsages, successCount + failCount, totalAdditionalCash, totalAdditionalCost); // GAME OVER PANEL
+        repairSuccessRate = successCount + failCount > 0 ? successCount / (float)(successCount + failCount) : 0f;
+        rateType = UnlockManager.CalculateRateType(progressRate, repairSuccessRate);
+        UIManager.OpenPanel<GameOverPanel>(onClosed, success, rateType, repairSuccessRate, progressRate, toolUsages, successCount + failCount, totalAdditionalCash, totalAdditionalCost); // GAME OVER PANEL
     }
 
     private IEnumerator DoFinishChapterCo()
@@ -300,7 +300,7 @@ public class ResultState : AState
     private IEnumerator DoEnterNextLevelCo()
     {
         // Only the records of the level just finished are examined.
-        List<ItemRecord> itemRecord = MonoSingleton<PlayerData>.Instance.GetItemRecordByLevel(currentLevel.levelIndex);
+        List<ItemRecord> itemRecords = MonoSingleton<PlayerData>.Instance.GetItemRecordByLevel(currentLevel.levelIndex);
         // Get Story Unlocked
         if (currentLevel.levelIndex == currentChapter.storyBeginLevel)
         {
@@ -313,10 +313,10 @@ public class ResultState : AState
             // successful record for B's entry item select B, while no match keeps the main story.
             foreach (string storyRef in currentChapter.sideStory)
             {
-                string storyId = MonoSingleton<GameData>.Instance.GetRefStoryById(storyRef).entryItem;
-                foreach (ItemRecord unit in itemRecord)
+                string entryItemId = MonoSingleton<GameData>.Instance.GetRefStoryById(storyRef).entryItem;
+                foreach (ItemRecord record in itemRecords)
                 {
-                    if (unit.itemRefId == storyId && unit.success)
+                    if (record.itemRefId == entryItemId && record.success)
                     {
                         filteredStory.Add(storyRef);
                         break;
@@ -345,9 +345,9 @@ public class ResultState : AState
         // 檢查是否有完美修復且沒有tutorial
         bool allPerfect = true;
         // Any non-perfect record clears the flag, and an empty record list leaves it true.
-        foreach (var unit in itemRecord)
+        foreach (var record in itemRecords)
         {
-            if (!unit.perfect)
+            if (!record.perfect)
             {
                 allPerfect = false;
             }
